@@ -1,0 +1,9 @@
+namespace NSpeedTest.Models
+{
+    /// <summary>
+    /// Stand-in for NSpeedTest's server model.
+    /// </summary>
+    public class Server
+    {
+    }
+}

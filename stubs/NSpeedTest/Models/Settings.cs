@@ -1,0 +1,9 @@
+namespace NSpeedTest.Models
+{
+    /// <summary>
+    /// Stand-in for NSpeedTest's settings model.
+    /// </summary>
+    public class Settings
+    {
+    }
+}
