@@ -45,8 +45,8 @@ namespace GalleRex
         {
             // Both limits are read from resource strings; Convert.ToInt32 throws if either value
             // is not a valid integer, and returns zero if the resource is missing.
-            int incorrectattempnumber = Convert.ToInt32(Resources.ResourceManager.GetString(EnKeyResource.INCORRECTATTEMPTNUMBERMINUTES.ToString()));
-            int maxincorrectattempnumber = Convert.ToInt32(Resources.ResourceManager.GetString(EnKeyResource.MAXNUMBERINCORRECTATTEMPT.ToString()));
+            int incorrectattempnumber = Convert.ToInt32(Properties.Resources.ResourceManager.GetString(EnKeyResource.INCORRECTATTEMPTNUMBERMINUTES.ToString()));
+            int maxincorrectattempnumber = Convert.ToInt32(Properties.Resources.ResourceManager.GetString(EnKeyResource.MAXNUMBERINCORRECTATTEMPT.ToString()));
             string urlwebapi = AppConfigManager.URLGETKEYWEBAPI;
             string urlmart = AppConfigManager.URLGETKEI;
             string hostname = ClientMachineInfo.GetMachineName();

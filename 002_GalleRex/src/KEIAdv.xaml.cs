@@ -10,7 +10,6 @@ using GalleRex.Code;
 using GalleRex.Resources.Utils;
 using GalleRex.Properties;
 using System.IO;
-using MahApps.Metro.Controls.Dialogs;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Diagnostics;

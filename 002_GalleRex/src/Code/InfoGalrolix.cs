@@ -1,5 +1,3 @@
-using ClientIntegration.Identity;
-using GalleRex.GalrolixIntegration;
 using System;
 using System.Security.Principal;
 

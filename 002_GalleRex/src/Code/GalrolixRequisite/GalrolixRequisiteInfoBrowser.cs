@@ -17,8 +17,8 @@ namespace GalleRex.Code.GalrolixRequisite
         private static readonly Version MinAllowedEdge = new Version("139.0.3405.111");
         public GalrolixRequisiteInfoBrowser()
         {
-            InformationThreshold.Add(Resources.ResourceManager.GetString(EnKeyResource.PRE_BROWSERCHROME.ToString()));
-            InformationThreshold.Add(Resources.ResourceManager.GetString(EnKeyResource.PRE_BROWSEREDGE.ToString()));
+            InformationThreshold.Add(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_BROWSERCHROME.ToString()));
+            InformationThreshold.Add(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_BROWSEREDGE.ToString()));
         }
 
         public override string Name

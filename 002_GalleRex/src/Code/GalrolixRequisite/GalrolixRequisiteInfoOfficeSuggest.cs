@@ -32,13 +32,13 @@ namespace GalleRex.Code.GalrolixRequisite
             // Version.Parse throws if a resource is missing or not a version string, so a bad
             // resource makes construction fail.
             InformationThresholdWordMin =
-                System.Version.Parse(Resources.ResourceManager.GetString(EnKeyResource.MIN_WORDVERSION.ToString()));
+                System.Version.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.MIN_WORDVERSION.ToString()));
             InformationThresholdWordRec =
-                System.Version.Parse(Resources.ResourceManager.GetString(EnKeyResource.RECOMM_WORDVERSION.ToString()));
+                System.Version.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.RECOMM_WORDVERSION.ToString()));
             InformationThresholdOutlookMin =
-                System.Version.Parse(Resources.ResourceManager.GetString(EnKeyResource.MIN_OUTLOOKVERSION.ToString()));
+                System.Version.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.MIN_OUTLOOKVERSION.ToString()));
             InformationThresholdOutlookRec =
-                System.Version.Parse(Resources.ResourceManager.GetString(EnKeyResource.RECOMM_OUTLOOKVERSION.ToString()));
+                System.Version.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.RECOMM_OUTLOOKVERSION.ToString()));
 
             InfoMsWord = ClientMachineInfo.GetCurrentOfficeInfo(ClientMachineInfo.OfficeApplication.Word.ToString());
             InfoMsOutLook = ClientMachineInfo.GetCurrentOfficeInfo(ClientMachineInfo.OfficeApplication.Outlook.ToString());
@@ -84,7 +84,7 @@ namespace GalleRex.Code.GalrolixRequisite
 
             // The resource is parsed again on every call rather than read from
             // InformationThresholdWordMin, so changes to that property do not affect this check.
-            System.Version minimumRequirementWoWord = System.Version.Parse(Resources.ResourceManager.GetString(EnKeyResource.MIN_WORDVERSION.ToString()));
+            System.Version minimumRequirementWoWord = System.Version.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.MIN_WORDVERSION.ToString()));
 
             return (System.Version.Parse(InfoMsWord.DisplayVersion).CompareTo(minimumRequirementWoWord) >= 0);
         }
@@ -98,7 +98,7 @@ namespace GalleRex.Code.GalrolixRequisite
                 return result;
             }
 
-            System.Version minimumRequirementWoOutLook = System.Version.Parse(Resources.ResourceManager.GetString(EnKeyResource.MIN_OUTLOOKVERSION.ToString()));
+            System.Version minimumRequirementWoOutLook = System.Version.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.MIN_OUTLOOKVERSION.ToString()));
 
             return (System.Version.Parse(InfoMsOutLook.DisplayVersion).CompareTo(minimumRequirementWoOutLook) >= 0);
         }
@@ -113,7 +113,7 @@ namespace GalleRex.Code.GalrolixRequisite
             }
 
             // The recommended threshold is what IsRespected uses, not the minimum one.
-            System.Version recommendedRequirementWo = System.Version.Parse(Resources.ResourceManager.GetString(EnKeyResource.RECOMM_WORDVERSION.ToString()));
+            System.Version recommendedRequirementWo = System.Version.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.RECOMM_WORDVERSION.ToString()));
 
             return (System.Version.Parse(InfoMsWord.DisplayVersion).CompareTo(recommendedRequirementWo) >= 0);
         }
@@ -127,7 +127,7 @@ namespace GalleRex.Code.GalrolixRequisite
                 return result;
             }
 
-            System.Version recommendedRequirementWoOutLook = System.Version.Parse(Resources.ResourceManager.GetString(EnKeyResource.RECOMM_OUTLOOKVERSION.ToString()));
+            System.Version recommendedRequirementWoOutLook = System.Version.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.RECOMM_OUTLOOKVERSION.ToString()));
 
             return (System.Version.Parse(InfoMsOutLook.DisplayVersion).CompareTo(recommendedRequirementWoOutLook) >= 0);
         }

@@ -21,10 +21,10 @@ namespace GalleRex.Code.GalrolixRequisite
                 InformationThreshold.Add(item);
             }
 
-            ThresholdValueBuildNumber = int.Parse(Resources.ResourceManager.GetString(EnKeyResource.PRE_OSBUILDNUMBER.ToString()));
-            ThresholdValueBuildNumber_WinBase = int.Parse(Resources.ResourceManager.GetString(EnKeyResource.PRE_OSBUILDNUMBER_BASE.ToString()));
-            ThresholdValueBuildNumberMin = int.Parse(Resources.ResourceManager.GetString(EnKeyResource.PRE_OSBUILDNUMBERMIN.ToString()));
-            ThresholdValueSP_WinBase = int.Parse(Resources.ResourceManager.GetString(EnKeyResource.PRE_OSSP_BASE.ToString()));
+            ThresholdValueBuildNumber = int.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_OSBUILDNUMBER.ToString()));
+            ThresholdValueBuildNumber_WinBase = int.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_OSBUILDNUMBER_BASE.ToString()));
+            ThresholdValueBuildNumberMin = int.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_OSBUILDNUMBERMIN.ToString()));
+            ThresholdValueSP_WinBase = int.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_OSSP_BASE.ToString()));
             
         }
 
