@@ -627,6 +627,11 @@ namespace GalleRex
             win2.Owner = this;
             win2.ShowDialog();
         }
+
+        private void progressItemsControl1_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            new ExperienceIndex { Owner = this }.ShowDialog();
+        }
         #endregion
 
 
