@@ -215,6 +215,37 @@ namespace GalrolixExperienceCommon.Code
 
         #endregion
 
+        #region SpeedTest
+
+        /// <summary>
+        /// Stores the last result of one speed-test kind ("Galrolix" or "Internet") with the
+        /// current time, replacing the previous one.
+        /// </summary>
+        internal static void SetSpeedTestResult(string forDevNoEncrypt, string kind, XElement result)
+        {
+            lock (_lockCache)
+            {
+                var doc = _LoadOrNew(forDevNoEncrypt);
+                var section = _Section(doc, "SpeedTest" + kind);
+                section.RemoveAll();
+                section.Add(new XAttribute("DateTime", DateTime.UtcNow), result);
+                _SaveLogged(doc, forDevNoEncrypt);
+            }
+        }
+
+        /// <summary>
+        /// The last stored result of one speed-test kind and its time (UTC), or null.
+        /// </summary>
+        internal static XElement GetSpeedTestResult(string forDevNoEncrypt, string kind, out DateTime dateTimeUtc)
+        {
+            var section = _Section(_LoadOrNew(forDevNoEncrypt), "SpeedTest" + kind);
+            var result = section.Elements().FirstOrDefault();
+            dateTimeUtc = result == null ? DateTime.MinValue : ((DateTime)section.Attribute("DateTime")).ToUniversalTime();
+            return result;
+        }
+
+        #endregion
+
         #region File
 
         /// <summary>
