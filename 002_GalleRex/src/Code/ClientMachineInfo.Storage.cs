@@ -57,7 +57,6 @@ namespace GalleRex
             try
             {
                 var usedBy = GetInfoVolumeLetter();
-                ulong thresholdPerc = ulong.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.SUGG_FREEDISKSPACEPERC.ToString()));
                 using (var searcher = new ManagementObjectSearcher("SELECT DriveLetter, Capacity, FreeSpace FROM Win32_Volume WHERE DriveType = 3 AND DriveLetter IS NOT NULL"))
                 {
                     foreach (ManagementObject mo in searcher.Get())
@@ -74,7 +73,6 @@ namespace GalleRex
                             Size = capacity / 1024 / 1024,
                             FreeSpace = freeSpace / 1024 / 1024,
                             FreeSpacePerc = freeSpace * 100 / capacity,
-                            ThresholdSuggestionValue = thresholdPerc,
                             UsedBy = usedBy.FirstOrDefault(a => a.Volume == letter)?.UsedBy ?? string.Empty
                         });
                     }
