@@ -14,11 +14,19 @@ namespace GalleRex.Code
         /// </summary>
         public static Version GetClientVersion(RegistryView view)
         {
+            return GetRuntimeVersion(view, "12.0");
+        }
+
+        /// <summary>
+        /// Version of the runtime registered under VisualStudio\&lt;visualStudioVersion&gt;\VC\Runtimes.
+        /// </summary>
+        internal static Version GetRuntimeVersion(RegistryView view, string visualStudioVersion)
+        {
             try
             {
                 var runtime = view == RegistryView.Registry64 ? "x64" : "x86";
                 using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view))
-                using (var key = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\VisualStudio\12.0\VC\Runtimes\" + runtime))
+                using (var key = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\VisualStudio\" + visualStudioVersion + @"\VC\Runtimes\" + runtime))
                 {
                     if (key != null && Convert.ToInt32(key.GetValue("Installed", 0)) == 1)
                     {

@@ -14,24 +14,7 @@ namespace GalleRex.Code
         /// </summary>
         public static Version GetClientVersion(RegistryView view)
         {
-            try
-            {
-                var runtime = view == RegistryView.Registry64 ? "x64" : "x86";
-                using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view))
-                using (var key = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\VisualStudio\14.0\VC\Runtimes\" + runtime))
-                {
-                    if (key != null && Convert.ToInt32(key.GetValue("Installed", 0)) == 1)
-                    {
-                        return new Version(Convert.ToInt32(key.GetValue("Major", 0)), Convert.ToInt32(key.GetValue("Minor", 0)),
-                            Convert.ToInt32(key.GetValue("Bld", 0)), Convert.ToInt32(key.GetValue("Rbld", 0)));
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                App.log.Error(ex);
-            }
-            return null;
+            return Vcpp2013Version.GetRuntimeVersion(view, "14.0");
         }
     }
 }
