@@ -39,10 +39,9 @@ namespace GalleRex
         /// <summary>
         /// Lower-case names of text blocks that SetControlForeground leaves alone, so the red
         /// marking of a low result survives the later reset to black. The match is on the
-        /// lower-cased x:Name. "textblockkleosdownload" and "textblockkleostestupload" match no
-        /// element in SpeedTest.xaml.
+        /// lower-cased x:Name.
         /// </summary>
-        private string[] labelNotConsider = new string[] { "textblocklabelconsidersimnote", "textblockspeedtestdownload", "textblockkleosdownload", "textblockspeedtestupload", "textblockkleostestupload" };
+        private string[] labelNotConsider = new string[] { "textblocklabelconsidersimnote", "textblockspeedtestdownload", "textblockgalrolixdownload", "textblockspeedtestupload", "textblockgalrolixtestupload" };
         /// <summary>
         /// Parsed as uint and then cast, so a negative configured value throws here, while the
         /// window is being constructed.

@@ -151,7 +151,7 @@ namespace GalleRex.Code
             if (!(JustCreatedOffxCat(officeTool)))
             {
                 //OFFCATCMD -dat WK_CHECK.<APPLICATION>-<PCNAME>_<USERNAME>.YYYYMMDDHHMMSS.offx -cfg <APPLICATION> -gs MAJORVERSION <31 or 25> -AE -PIIAck -NoRTS
-                var fullpathFileOffx = ProgramPath.OffCatLogDir + "WK_Check." + officeTool + "-" + ClientMachineInfo.GetMachineName() + "_" + ClientMachineInfo.GetUserName() + "." + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + ".offx";
+                var fullpathFileOffx = Path.Combine(ProgramPath.OffCatLogDir, "WK_Check." + officeTool + "-" + ClientMachineInfo.GetMachineName() + "_" + ClientMachineInfo.GetUserName() + "." + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + ".offx");
                 var psi = new ProcessStartInfo();
                 psi.FileName = Path.Combine(ProgramPath.OffCatDir, "OffCATcmd.exe");
                 psi.CreateNoWindow = true;
