@@ -1,5 +1,6 @@
 // Stand-in for the Galrolix Web API and the speed-test servers: a small HttpListener server that
-// does the work behind every URL of the app's App.config from a plain data file (webapi-data.xml).
+// does the work behind every URL of the app's App.config from a plain data file (webapi-data.xml),
+// and answers SNTP on the same port number over UDP (SntpServer).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +23,7 @@ namespace GalrolixWebApi
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly object _lockData = new object();
+        private readonly SntpServer _sntp;
         private Thread _thread;
 
         /// <param name="port">Port on 127.0.0.1 and localhost.</param>
@@ -35,6 +37,7 @@ namespace GalrolixWebApi
             BaseUrl = "http://localhost:" + port + "/";
             _listener.Prefixes.Add(BaseUrl);
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            _sntp = new SntpServer(port);
         }
 
         public string BaseUrl { get; }
@@ -50,7 +53,7 @@ namespace GalrolixWebApi
             using (var server = new GalrolixWebApiServer(port, dataFile, workDir))
             {
                 server.Start();
-                Console.WriteLine("Galrolix Web API stand-in on " + server.BaseUrl + " (uploads: " + server.UploadsDir + ", downloads: " + server.DownloadsDir + "); Ctrl+C stops it.");
+                Console.WriteLine("Galrolix Web API stand-in on " + server.BaseUrl + " and SNTP on UDP port " + port + " (uploads: " + server.UploadsDir + ", downloads: " + server.DownloadsDir + "); Ctrl+C stops it.");
                 var stop = new ManualResetEvent(false);
                 Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
                 stop.WaitOne();
@@ -63,6 +66,7 @@ namespace GalrolixWebApi
             _listener.Start();
             _thread = new Thread(Listen) { IsBackground = true };
             _thread.Start();
+            _sntp.Start();
         }
 
         public void Dispose()
@@ -72,6 +76,7 @@ namespace GalrolixWebApi
                 _listener.Stop();
             }
             _listener.Close();
+            _sntp.Dispose();
         }
 
         private void Listen()
@@ -202,13 +207,13 @@ namespace GalrolixWebApi
 
         /// <summary>
         /// The score of the user on the machine; -1 for an unknown user, -2 for a known user
-        /// without data for this machine.
+        /// without data for this machine. An empty country matches the office and user in any country.
         /// </summary>
         private int KeiScore(Dictionary<string, string> form)
         {
             string Field(string name) => form.TryGetValue(name, out var value) ? value : string.Empty;
             var ofUser = Data.Root.Element("KeiScores").Elements("Kei").Where(a =>
-                string.Equals((string)a.Attribute("CountryCode"), Field("CountryCode"), StringComparison.OrdinalIgnoreCase)
+                (Field("CountryCode") == string.Empty || string.Equals((string)a.Attribute("CountryCode"), Field("CountryCode"), StringComparison.OrdinalIgnoreCase))
                 && string.Equals((string)a.Attribute("OfficeName"), Field("OfficeName"), StringComparison.OrdinalIgnoreCase)
                 && string.Equals((string)a.Attribute("UserName"), Field("UserName"), StringComparison.OrdinalIgnoreCase)).ToList();
             if (!ofUser.Any())

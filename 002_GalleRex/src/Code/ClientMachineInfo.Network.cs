@@ -148,19 +148,21 @@ namespace GalleRex
         }
 
         /// <summary>
-        /// SNTP client request (48-byte packet, version 3, mode 3) on UDP port 123; the transmit
-        /// timestamp (bytes 40-47, seconds since 1900 and fraction, big-endian) as local time.
+        /// SNTP client request (48-byte packet, version 3, mode 3) to an entry "host" or "host:port"
+        /// (UDP port 123 when none is given); the transmit timestamp (bytes 40-47, seconds since
+        /// 1900 and fraction, big-endian) as local time.
         /// </summary>
         private static DateTime _getNetworkTime(string server)
         {
             var packet = new byte[48];
             packet[0] = 0x1B;
-            var address = Dns.GetHostAddresses(server).First();
+            var hostPort = server.Split(':');
+            var address = Dns.GetHostAddresses(hostPort[0]).First();
             using (var socket = new Socket(address.AddressFamily, SocketType.Dgram, ProtocolType.Udp))
             {
                 socket.ReceiveTimeout = 3000;
                 socket.SendTimeout = 3000;
-                socket.Connect(new IPEndPoint(address, 123));
+                socket.Connect(new IPEndPoint(address, hostPort.Length > 1 ? int.Parse(hostPort[1], CultureInfo.InvariantCulture) : 123));
                 socket.Send(packet);
                 if (socket.Receive(packet) < 48)
                     throw new InvalidOperationException("Short NTP answer from " + server);
