@@ -40,6 +40,19 @@ namespace GalleRex.Tests
         }
 
         [Fact]
+        public void TypedSignInWithoutCountryIsScoredAndCachedForTheDay()
+        {
+            using var api = new StandInServer();
+            int KeiWithoutCountry() => ConfigurationCacheManager.GetKeiValuebyUserNameOfficeToday(null, "Milano", "mrossi", "MACHINE-1", 10, 1,
+                api.Url("GalrolixWebApi/api/security/key"), api.Url("GalrolixWebApi/api/kei"), "PC1", null);
+            Assert.Equal(7, KeiWithoutCountry());
+
+            api.Server.Data.Root.Element("KeiScores").Element("Kei").SetAttributeValue("Value", 9);
+            Assert.Equal(7, KeiWithoutCountry());
+            Assert.False(ConfigurationCacheManager.IsMaxWrongAttemptGetKeiAchieved(null, 10, 1));
+        }
+
+        [Fact]
         public void WrongCredentialsStopTheServerCallsWithinTheMinutes()
         {
             using var api = new StandInServer();

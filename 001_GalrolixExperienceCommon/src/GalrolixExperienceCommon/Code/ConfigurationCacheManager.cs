@@ -105,10 +105,10 @@ namespace GalrolixExperienceCommon.Code
             var doc = _LoadOrNew(forDevNoEncrypt);
             var cached = _Section(doc, KEI_VALUES).Elements("KeiValue").FirstOrDefault(a =>
                 (string)a.Attribute("Date") == today
-                && (string)a.Attribute("CountryCode") == countryCode
-                && (string)a.Attribute("OfficeName") == officeName
-                && (string)a.Attribute("UserName") == userName
-                && (string)a.Attribute("MachineId") == machineId);
+                && (string)a.Attribute("CountryCode") == (countryCode ?? string.Empty)
+                && (string)a.Attribute("OfficeName") == (officeName ?? string.Empty)
+                && (string)a.Attribute("UserName") == (userName ?? string.Empty)
+                && (string)a.Attribute("MachineId") == (machineId ?? string.Empty));
             if (cached != null)
             {
                 logger.Info("KEI value read from the cache");
