@@ -158,6 +158,7 @@ namespace GalleRex.UI._1KPI
             Activate();
             UiServices.SpinnerProgRing = Spinner;
             UiServices.SpinnerProgRingText = SpinnerText;
+            UiServices.SpinnerProgRingTextBottom = SpinnerText2;
             UiServices.MainWindow = this;
 
             gridBody.Visibility = Visibility.Hidden;

@@ -559,6 +559,7 @@ namespace GalleRex
         {
             UiServices.SpinnerProgRing = Spinner;
             UiServices.SpinnerProgRingText = SpinnerText;
+            UiServices.SpinnerProgRingTextBottom = SpinnerText2;
             UiServices.MainWindow = this;
             grdBody.Visibility = Visibility.Hidden;
             BtnCheck.Visibility = Visibility.Hidden;
@@ -575,6 +576,7 @@ namespace GalleRex
             Activate();
             UiServices.SpinnerProgRing = Spinner;
             UiServices.SpinnerProgRingText = SpinnerText;
+            UiServices.SpinnerProgRingTextBottom = SpinnerText2;
             UiServices.MainWindow = this;
             grdBody.Visibility = Visibility.Hidden;
             BtnCheck.Visibility = Visibility.Hidden;
