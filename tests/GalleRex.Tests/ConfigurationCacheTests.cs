@@ -22,9 +22,9 @@ namespace GalleRex.Tests
             File.Delete(ConfigurationCacheManager.CacheFullName);
         }
 
-        private static int KeiToday(StandInServer api, string userName)
+        private static int KeiToday(StandInServer api, string userName, string countryCode = "IT")
         {
-            return ConfigurationCacheManager.GetKeiValuebyUserNameOfficeToday("IT", "Milano", userName, "MACHINE-1", 10, 2,
+            return ConfigurationCacheManager.GetKeiValuebyUserNameOfficeToday(countryCode, "Milano", userName, "MACHINE-1", 10, 2,
                 api.Url("GalrolixWebApi/api/security/key"), api.Url("GalrolixWebApi/api/kei"), "PC1", null);
         }
 
@@ -43,12 +43,10 @@ namespace GalleRex.Tests
         public void TypedSignInWithoutCountryIsScoredAndCachedForTheDay()
         {
             using var api = new StandInServer();
-            int KeiWithoutCountry() => ConfigurationCacheManager.GetKeiValuebyUserNameOfficeToday(null, "Milano", "mrossi", "MACHINE-1", 10, 1,
-                api.Url("GalrolixWebApi/api/security/key"), api.Url("GalrolixWebApi/api/kei"), "PC1", null);
-            Assert.Equal(7, KeiWithoutCountry());
+            Assert.Equal(7, KeiToday(api, "mrossi", null));
 
             api.Server.Data.Root.Element("KeiScores").Element("Kei").SetAttributeValue("Value", 9);
-            Assert.Equal(7, KeiWithoutCountry());
+            Assert.Equal(7, KeiToday(api, "mrossi", null));
             Assert.False(ConfigurationCacheManager.IsMaxWrongAttemptGetKeiAchieved(null, 10, 1));
         }
 
