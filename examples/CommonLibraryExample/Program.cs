@@ -32,7 +32,7 @@ KcSpeedTestManager.IsMinimumSpeedTest("Germany", 1, 1, root + "speedtest/config"
 var internet = KcSpeedTestManager.CurrentInfoResultSpeedTestInternet;
 Console.WriteLine("Internet speed test: " + (internet == null ? "failed" : $"{internet.Server} ({internet.Country}), {internet.Latency}, download {internet.DownloadSpeed} Mbps, upload {internet.UploadSpeed} Mbps"));
 
-// The archive takes the folders KEIAdv passes; the ones it requires are made here.
+// The archive takes the folders KEIAdv passes; they are made here.
 var config = new DataArchiveConfig
 {
     MachineInfo = machine,

@@ -130,10 +130,27 @@ namespace GalleRex.Tests
         }
 
         [Fact]
-        public void CreateZipErrorLogs_MissingGalrolixSetup_FailsAndAppCrashLeavesNoArchive()
+        public void CreateZipErrorLogs_MissingSetupAndOffCatFolders_ArchivesTheOtherLogs()
+        {
+            var config = PrepareConfig(true);
+            config.GalrolixSetupPath = Path.Combine(_root, "missing");
+            Directory.Delete(config.OffCatLogDir);
+
+            Assert.True(KCZIPDataArchive.CreateZipErrorLogs(out var zipName, config, new GalrolixAssistantInfoWindows()));
+
+            using (var zip = ZipFile.Read(zipName))
+            {
+                var names = zip.EntryFileNames.Select(n => n.Replace("//", "/")).ToList();
+                Assert.Contains("Galrolix/LOG/session.log", names);
+                Assert.Contains("report.html", names);
+            }
+        }
+
+        [Fact]
+        public void CreateZipErrorLogs_MissingArchiveDir_FailsAndAppCrashLeavesNoArchive()
         {
             var config = PrepareConfig(false);
-            config.GalrolixSetupPath = Path.Combine(_root, "missing");
+            config.ArchiveDir = Path.Combine(_root, "missing");
             Write("local/CrashDumps/app.exe.1.dmp");
 
             Assert.False(KCZIPDataArchive.CreateZipErrorLogs(out var zipName, config, new GalrolixAssistantInfoWindows()));
@@ -144,9 +161,10 @@ namespace GalleRex.Tests
         }
 
         [Fact]
-        public void ExistRecentZipErrorLogs_ReusesRecentArchiveAndDeletesOldOnes()
+        public void ExistRecentZipErrorLogs_ReusesNewestRecentArchiveAndDeletesOldOnes()
         {
             var archiveDir = Dir("Archive");
+            Write("Archive/ErrorLogs_PC1_20240430103000.ZIP", 1);
             var zipName = Write("Archive/ErrorLogs_PC1_20240501103000.ZIP");
             File.SetLastWriteTime(zipName, DateTime.Now.AddMinutes(-20));
 

@@ -31,7 +31,8 @@ namespace GalrolixExperienceCommon.Code
 
         AddLaunchServiceDatabaseDump(zipFile, "GalrolixAssistantLsRegisterDump");
 
-        // Writes the keychain secret found for this user and service into the zip as plain text.
+        // Writes the attributes of the keychain entry for this user and service into the zip, not
+        // its secret.
         AddGalrolixAssistantToken(zipFile, "SolritiaDalnovik:Galrolix:Assistant", "AssistantToken.txt");
 
         AddLogFile(zipFile, "/private/var/log/install.log");
@@ -92,7 +93,7 @@ namespace GalrolixExperienceCommon.Code
     {
       // Both values are quoted and escaped so a user name with spaces or quotes stays a single
       // argument.
-      var res = RunCommand("/usr/bin/security", "find-generic-password -w -a " + QuoteArgument(Environment.UserName) + " -s " + QuoteArgument(entryName));
+      var res = RunCommand("/usr/bin/security", "find-generic-password -a " + QuoteArgument(Environment.UserName) + " -s " + QuoteArgument(entryName));
       File.WriteAllText(reportFileName, res);
       zipFile.AddFile(reportFileName);
     }

@@ -600,8 +600,9 @@ namespace GalrolixExperienceCommon.Code
             }
             catch (Exception ex)
             {
-                // GetResponse throws on error statuses before wresp is assigned, so this branch
-                // sees wresp as null and logs those as errors.
+                // GetResponse throws on error statuses; the response it carries is taken here, so
+                // a missing resource is logged as a warning and the response is closed below.
+                wresp = (ex as WebException)?.Response as HttpWebResponse;
                 if (wresp != null && wresp.StatusCode == HttpStatusCode.NotFound)
                 {
                     logger.Warn(ex);

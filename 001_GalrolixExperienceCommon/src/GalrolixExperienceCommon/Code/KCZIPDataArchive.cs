@@ -50,9 +50,9 @@ namespace GalrolixExperienceCommon.Code
             var result = false;
             ZIP_Fullname = string.Empty;
             var directoryArchive = new DirectoryInfo(archiveDir);
-            // Archives are sorted oldest first, so the oldest file in the folder decides both
+            // Archives are sorted newest first, so the most recent file in the folder decides both
             // reuse and cleanup.
-            var archives = directoryArchive.GetFiles(_NameFileZIP + "*.ZIP", SearchOption.TopDirectoryOnly).OrderBy(a => a.LastWriteTime).ToArray();
+            var archives = directoryArchive.GetFiles(_NameFileZIP + "*.ZIP", SearchOption.TopDirectoryOnly).OrderByDescending(a => a.LastWriteTime).ToArray();
             if (archives.Any())
             {
                 var fileOldzip = archives.First();
@@ -140,7 +140,7 @@ namespace GalrolixExperienceCommon.Code
                         AddLogFilesGalrolixSetup(new DirectoryInfo(config.GalrolixSetupPath), zip);
 
                         /*GalrolixSetup xml files*/
-                        foreach (string file in Directory.GetFiles(config.GalrolixSetupPath, "*.xml", SearchOption.TopDirectoryOnly))
+                        foreach (string file in Directory.Exists(config.GalrolixSetupPath) ? Directory.GetFiles(config.GalrolixSetupPath, "*.xml", SearchOption.TopDirectoryOnly) : new string[0])
                         {
                             try
                             {
@@ -159,9 +159,8 @@ namespace GalrolixExperienceCommon.Code
                             zip.AddDirectory(directoryOffCat, "OffCAT");
                         }
                         var directoryInfoOffCatLog = new DirectoryInfo(config.OffCatLogDir); // OffCat log files
-                        // An empty OffCAT log folder is removed. GetFiles throws when the folder
-                        // is missing, which aborts the whole archive.
-                        if (!directoryInfoOffCatLog.GetFiles().Any())
+                        // An empty OffCAT log folder is removed; a missing one is skipped.
+                        if (directoryInfoOffCatLog.Exists && !directoryInfoOffCatLog.GetFiles().Any())
                         {
                             Directory.Delete(config.OffCatLogDir);
                         }
