@@ -193,7 +193,6 @@ namespace GalleRex
 
                 KCAutoUpdate._TITLE = tooltitle;
 
-                _logStarting = _logStarting + tooltitle;
                 log.Info(_logStarting);
                 return;
             }

@@ -110,6 +110,7 @@ namespace GalleRex
          WindowSpeedTest_Internet,
          WindowSpeedTest_Galrolix,
          WindowSpeedTest_CHECKINPROGRESS,
+         WindowSpeedTest_Error,
          WindowGalrolixChecker_SpeedTestExecutionDate,
          WindowKCUpdate_SpinnerTextBottomDownloading,
          KCNeedsUpdate,

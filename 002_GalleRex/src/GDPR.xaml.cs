@@ -34,6 +34,8 @@ namespace GalleRex
         private void BtnAccept_OnClick(object sender, RoutedEventArgs e)
         {
             App.log.Info("User Accepted the GDPR");
+            // The dialog closes under the pointer, so no MouseLeave clears the hand cursor.
+            Mouse.OverrideCursor = null;
             this.DialogResult = true;
 
         }
@@ -62,7 +64,7 @@ namespace GalleRex
 
         private void Eh_MouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void GDPR_OnLoaded(object sender, RoutedEventArgs e)

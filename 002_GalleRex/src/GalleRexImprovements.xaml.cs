@@ -28,6 +28,9 @@ namespace GalleRex
         {
             InitializeComponent();
 
+            _wc.DownloadProgressChanged += wc_DownloadProgressChanged;
+            _wc.DownloadFileCompleted += wc_DownloadFileCompleted;
+
             var i = 1;
 
             foreach (var preRequisite in GalrolixSuggestionsManager.AllGalrolixSuggestions)
@@ -60,6 +63,7 @@ namespace GalleRex
             _SetTextWithLocalization();
 
             Loaded += Suggestions_Loaded;
+            Closing += Suggestions_Closing;
 
             Icon = App.ICON_WINDOW;
         }
@@ -85,9 +89,6 @@ namespace GalleRex
                 hyperlink.Cursor = Cursors.Hand;
 
                 tbExpectedValue.Inlines.Add(hyperlink);
-
-                _wc.DownloadProgressChanged += wc_DownloadProgressChanged;
-                _wc.DownloadFileCompleted += wc_DownloadFileCompleted;
 
                 hyperlink.RequestNavigate += (sender, e) =>
                 {
@@ -131,7 +132,7 @@ namespace GalleRex
 
         private void btn_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         /// <summary>
@@ -194,7 +195,6 @@ namespace GalleRex
             }
             else
             {
-                error = true;
                 App.log.Error("File not Found = " + _FileNamePDFCreator);
             }
 
@@ -222,6 +222,14 @@ namespace GalleRex
         }
 
         /// <summary>
+        /// Makes the owner visible again however the window is closed, also after the setup starts.
+        /// </summary>
+        private void Suggestions_Closing(object sender, CancelEventArgs e)
+        {
+            Owner.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
         /// Sets the text with localization.
         /// </summary>
         private void _SetTextWithLocalization()
@@ -232,7 +240,6 @@ namespace GalleRex
 
         private void CloseButtonMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            Owner.Visibility = Visibility.Visible;
             Close();
         }
     }

@@ -343,7 +343,7 @@ namespace GalleRex
         }
         private void HyperlinkClick_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
         private void HyperlinkClick_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
@@ -429,10 +429,9 @@ namespace GalleRex
             catch (Exception ex)
             {
                 App.log.Error(ex);
-                // Setting Cancel makes RunWorkerCompleted report Cancelled, so the completed
-                // handler skips both branches and only activates the window; the spinner busy
-                // state is not cleared on this path.
-                e.Cancel = true;
+                // A failure counts as an archive not created, so the completed handler clears the
+                // busy state and shows the link to the log directory.
+                e.Result = false;
             }
         }
 
@@ -594,7 +593,7 @@ namespace GalleRex
         }
         private void Eh_MouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
     }

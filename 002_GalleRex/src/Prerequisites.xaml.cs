@@ -114,6 +114,7 @@ namespace GalleRex
             _SetTextWithLocalization();
 
             Loaded += Prerequisites_Loaded;
+            Closing += Prerequisites_Closing;
 
             Icon = App.ICON_WINDOW;
         }
@@ -129,6 +130,15 @@ namespace GalleRex
         }
 
         /// <summary>
+        /// Makes the owner visible again however the window is closed: the close button, Alt+F4 or
+        /// the system menu.
+        /// </summary>
+        void Prerequisites_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            Owner.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
         /// Sets the text with localization.
         /// </summary>
         private void _SetTextWithLocalization()
@@ -141,7 +151,6 @@ namespace GalleRex
 
         private void CloseButtonMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            Owner.Visibility = Visibility.Visible;
             Close();
         }
     }

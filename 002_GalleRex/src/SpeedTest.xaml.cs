@@ -51,6 +51,7 @@ namespace GalleRex
         {
             InitializeComponent();
             Loaded += SpeedTest_Loaded;
+            Closing += SpeedTest_Closing;
             _SetTextWithLocalization();
             _bgWorkerSpeedTest.WorkerReportsProgress = true;
             _bgWorkerSpeedTest.ProgressChanged += _bgWorkerSpeedTest_ProgressChanged;
@@ -75,14 +76,9 @@ namespace GalleRex
         }
         private void _bgWorkerSpeedTest_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            // The localized format takes the one-based step number and the step description. With
-            // the service test switched off, the literal "of 2" is rewritten to "of 1", which only
-            // works when the localized text contains exactly that phrase.
-            SpinnerText.Text = string.Format(_spinnerText, e.ProgressPercentage + 1, _taskDescription[e.ProgressPercentage]);
-            if (KLEOSSPEEDTEST_STATUS == false)
-            {
-                SpinnerText.Text = SpinnerText.Text.Replace("of 2", "of 1");
-            }
+            // The localized format takes the one-based step number, the step description and the
+            // number of steps, which is 1 with the service test switched off.
+            SpinnerText.Text = string.Format(_spinnerText, e.ProgressPercentage + 1, _taskDescription[e.ProgressPercentage], KLEOSSPEEDTEST_STATUS ? 2 : 1);
         }
         private void _ExecProc()
         {
@@ -97,8 +93,8 @@ namespace GalleRex
             TextBlockGalrolixDownload.Text = "-";
             TextBlockGalrolixTestUpload.Text = "-";
             SetControlForeground(Brushes.Gray);
-            // Stays disabled until the cache timer ticks, which is started in RunWorkerCompleted,
-            // so a new check cannot start while results are still cached.
+            // Stays disabled until the cache timer ticks, which is started in RunWorkerCompleted
+            // after a completed run, so a new check cannot start while results are still cached.
             BtnCheck.IsEnabled = false;
             TextBlockTitle2.Visibility = System.Windows.Visibility.Hidden;
 
@@ -124,9 +120,8 @@ namespace GalleRex
         private void _bgWorkerSpeedTest_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
 
-            // The result is ignored when DoWork caught an exception and set Cancel. The cache
-            // timer is still started below, so the button stays disabled for the full cache period
-            // even after a failed run.
+            // The result is ignored when DoWork caught an exception and set Cancel. The user is
+            // then told, and the button is enabled again instead of waiting for the cache timer.
             if (!e.Cancelled && e.Result != null && e.Result is bool[])
             {
                 SetUIResultSpeedTest();
@@ -137,6 +132,12 @@ namespace GalleRex
             SetControlForeground(Brushes.Black);
 
             UiServices.SetBusyState(false);
+            if (e.Cancelled)
+            {
+                BtnCheck.IsEnabled = true;
+                MessageBox.Show(LocalizationManager.GetResourceText(EnKeyLocalization.WindowSpeedTest_Error.ToString()), Title);
+                return;
+            }
             dTimerCheckerSpeedCached.Interval = new TimeSpan(0, _NumberMinuteCaching, 0);
             dTimerCheckerSpeedCached.Start();
         }
@@ -151,15 +152,10 @@ namespace GalleRex
             if (infoResultTestSpeedInternet != null)
             {
                 TextBlockSpeedTestDownload.Text = infoResultTestSpeedInternet.DownloadSpeed.ToString("0.0", CultureInfo.InvariantCulture);
-                if (!infoResultTestSpeedInternet.IsSpeedDownloadOk)
-                {
-                    TextBlockSpeedTestDownload.Foreground = Brushes.Red;
-                }
+                // These blocks are left out of the reset to black, so a good result sets black here.
+                TextBlockSpeedTestDownload.Foreground = infoResultTestSpeedInternet.IsSpeedDownloadOk ? Brushes.Black : Brushes.Red;
                 TextBlockSpeedTestUpload.Text = infoResultTestSpeedInternet.UploadSpeed.ToString("0.0", CultureInfo.InvariantCulture);
-                if (!infoResultTestSpeedInternet.IsSpeedUploadOk)
-                {
-                    TextBlockSpeedTestUpload.Foreground = Brushes.Red;
-                }
+                TextBlockSpeedTestUpload.Foreground = infoResultTestSpeedInternet.IsSpeedUploadOk ? Brushes.Black : Brushes.Red;
 
                 TextBlockTitle2.Visibility = System.Windows.Visibility.Visible;
                 TextBlockTitle2.Text = LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixChecker_SpeedTestExecutionDate.ToString()) + infoResultTestSpeedInternet.TestDateTime.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
@@ -169,23 +165,16 @@ namespace GalleRex
             if (infoResultTestSpeedGalrolix != null)
             {
                 string tDL = infoResultTestSpeedGalrolix.DownloadSpeed.ToString("0.0", CultureInfo.InvariantCulture);
-                // With the "0.0" format, zero prints as "0.0", not "0", so this comparison only
-                // matches if formatting yields exactly "0".
-                TextBlockGalrolixDownload.Text = tDL == "0" ? "NA" : tDL;
+                // With the "0.0" format, zero prints as "0.0", which is shown as NA.
+                TextBlockGalrolixDownload.Text = tDL == "0.0" ? "NA" : tDL;
 
 
-                if (!infoResultTestSpeedGalrolix.IsSpeedDownloadOk && tDL != "0")
-                {
-                    TextBlockGalrolixDownload.Foreground = Brushes.Red;
-                }
+                TextBlockGalrolixDownload.Foreground = !infoResultTestSpeedGalrolix.IsSpeedDownloadOk && tDL != "0.0" ? Brushes.Red : Brushes.Black;
 
                 string tUL = infoResultTestSpeedGalrolix.UploadSpeed.ToString("0.0", CultureInfo.InvariantCulture);
-                TextBlockGalrolixTestUpload.Text = tUL == "0" ? "NA" : tUL;
+                TextBlockGalrolixTestUpload.Text = tUL == "0.0" ? "NA" : tUL;
 
-                if (!infoResultTestSpeedGalrolix.IsSpeedUploadOk && tUL != "0")
-                {
-                    TextBlockGalrolixTestUpload.Foreground = Brushes.Red;
-                }
+                TextBlockGalrolixTestUpload.Foreground = !infoResultTestSpeedGalrolix.IsSpeedUploadOk && tUL != "0.0" ? Brushes.Red : Brushes.Black;
             }
         }
         //restituisce true se la speedtest in cache è attuale rispetto all'orario min consentito
@@ -221,10 +210,9 @@ namespace GalleRex
                     }
 
                     // Remaining minutes of the cache. Example: a cache of 10 minutes and a result
-                    // 3 min 40 s old gives 10 - 3 = 7. TimeSpan.Minutes is only the minutes
-                    // component, so ages of an hour or more wrap around. This line reads
-                    // DateTimeCached.Value without the null check used above.
-                    int execChkIn = _NumberMinuteCaching - DateTime.Now.Subtract(infoTestSpeedInternet.DateTimeCached.Value).Minutes;
+                    // 3 min 40 s old gives 10 - 3 = 7. A result without a timestamp waits the whole
+                    // cache period.
+                    int execChkIn = _NumberMinuteCaching - (int)DateTime.Now.Subtract(infoTestSpeedInternet.DateTimeCached ?? DateTime.Now).TotalMinutes;
                     dTimerCheckerSpeedCached.Interval = new TimeSpan(0, execChkIn, 0);
                     dTimerCheckerSpeedCached.Start();
                     KcSpeedTestManager.CurrentInfoResultSpeedTestInternet = infoTestSpeedInternet;
@@ -241,21 +229,28 @@ namespace GalleRex
 
                     result = true;
                     string tDL = infoTestSpeedGalrolix.DownloadSpeed.ToString("0.0", CultureInfo.InvariantCulture);
-                    TextBlockGalrolixDownload.Text = tDL == "0" ? "NA" : tDL;
+                    TextBlockGalrolixDownload.Text = tDL == "0.0" ? "NA" : tDL;
 
-                    if (!infoTestSpeedGalrolix.IsSpeedDownloadOk && tDL != "0")
+                    if (!infoTestSpeedGalrolix.IsSpeedDownloadOk && tDL != "0.0")
                     {
                         TextBlockGalrolixDownload.Foreground = Brushes.Red;
                     }
 
                     string tUL = infoTestSpeedGalrolix.UploadSpeed.ToString("0.0", CultureInfo.InvariantCulture);
-                    TextBlockGalrolixTestUpload.Text = tUL == "0" ? "NA" : tUL;
+                    TextBlockGalrolixTestUpload.Text = tUL == "0.0" ? "NA" : tUL;
 
-                    if (!infoTestSpeedGalrolix.IsSpeedUploadOk && tUL != "0")
+                    if (!infoTestSpeedGalrolix.IsSpeedUploadOk && tUL != "0.0")
                     {
                         TextBlockGalrolixTestUpload.Foreground = Brushes.Red;
                     }
                     KcGalrolixSpeedTestManager.CurrentInfoResultSpeedTestGalrolix = infoTestSpeedGalrolix;
+                    // The service result carries no timestamp, so when no internet cache timer runs
+                    // the button waits one whole cache period.
+                    if (!dTimerCheckerSpeedCached.IsEnabled)
+                    {
+                        dTimerCheckerSpeedCached.Interval = new TimeSpan(0, _NumberMinuteCaching, 0);
+                        dTimerCheckerSpeedCached.Start();
+                    }
                 }
             }
 
@@ -353,16 +348,18 @@ namespace GalleRex
             BtnCheck.IsEnabled = !IsInfoSpeedTestCached(null);
 
             // Hides the owner while this window is open. Owner must be set before Show, or this
-            // throws. The close button makes the owner visible again.
+            // throws. Closing the window makes the owner visible again.
             Owner.Visibility = Visibility.Collapsed;
+        }
+
+        void SpeedTest_Closing(object sender, CancelEventArgs e)
+        {
+            // Runs however the window is closed: the close button, Alt+F4 or the system menu.
+            Owner.Visibility = Visibility.Visible;
         }
 
         private void CloseButtonMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // Only this close path restores the owner, so closing the window another way leaves it
-            // hidden.
-            Owner.Visibility = Visibility.Visible;
-            
             Close();
         }
 
@@ -378,7 +375,7 @@ namespace GalleRex
 
         private void btn_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
     }
 }

@@ -42,12 +42,18 @@ namespace GalleRex
             }
             _SetTextWithLocalization();
             Loaded += Versions_Loaded;
+            Closing += Versions_Closing;
             Icon = App.ICON_WINDOW;
         }
        void Versions_Loaded(object sender, RoutedEventArgs e)
         {
-           // Owner must be set before Show. CloseButtonMouseLeftButtonUp restores its visibility.
+           // Owner must be set before Show. Versions_Closing restores its visibility.
            Owner.Visibility = Visibility.Collapsed;
+        }
+
+        void Versions_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            Owner.Visibility = Visibility.Visible;
         }
 
         void _SetTextWithLocalization()
@@ -59,8 +65,6 @@ namespace GalleRex
 
         private void CloseButtonMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            Owner.Visibility = Visibility.Visible;
-            
             Close();
         }
     }

@@ -55,7 +55,7 @@ namespace GalleRex
 
         private void btn_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void BtnSend_OnClick(object sender, RoutedEventArgs e)

@@ -263,7 +263,7 @@ namespace GalleRex.Code
                         CreateNoWindow = true,
                         UseShellExecute = false,
                         WindowStyle = ProcessWindowStyle.Normal,
-                        Arguments = @" /whql:off /x " + _FullPathdxDiagXml
+                        Arguments = @" /whql:off /x """ + _FullPathdxDiagXml + @""""
 
                     };
                     App.log.Debug("Executing: " + psi.FileName + " " + psi.Arguments);
@@ -276,6 +276,7 @@ namespace GalleRex.Code
                         // worker and wait for it.
                         cmd.WaitForExit();
                         App.log.Debug("Finished dxdiag check - cmd.ExitCode = " + cmd.ExitCode);
+                        cmd.Dispose();
                     }
                 }
 

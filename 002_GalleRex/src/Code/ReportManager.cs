@@ -37,8 +37,8 @@ namespace GalleRex.Code
         /// <summary>
         /// Progress is counted in percent steps against Total. Each progress call adds
         /// weight*100/Total, so with Total 1700 the weights only add up to about 100 when every
-        /// optional test runs. Total is static and is reduced on every CreateHtmlInfo call without
-        /// being reset here.
+        /// optional test runs. Each CreateHtmlInfo call starts it again and reduces Total for the
+        /// tests it skips.
         /// </summary>
         public static Percent Progress = new Percent() { Value = 0, Total = 1700 };
 
@@ -54,9 +54,8 @@ namespace GalleRex.Code
         #region "FieldVariables"
         /// <summary>
         /// Red summary rows, keyed by their finished HTML so identical rows are kept once. These
-        /// static lists are filled as a side effect of _WithAlert/_WithWarning and are never
-        /// cleared in this class, so a second report in the same process still carries earlier
-        /// rows.
+        /// static lists are filled as a side effect of _WithAlert/_WithWarning and are cleared
+        /// when CreateHtmlInfo starts, so each report carries only its own rows.
         /// </summary>
         static Dictionary<string, AlertColor> _fListErrorSummary = new Dictionary<string, AlertColor>();
         /// <summary>
@@ -103,6 +102,9 @@ namespace GalleRex.Code
         {
             Stopwatch reportStopWatch = new Stopwatch();
             reportStopWatch.Start();
+            _fListErrorSummary.Clear();
+            _fListWarningSummary.Clear();
+            Progress = new Percent() { Value = 0, Total = 1700 };
 
             #region Factor Progress
             // Removes the progress weight of tests that will not run. The in-house speed test runs
@@ -1067,11 +1069,15 @@ namespace GalleRex.Code
             New_BackgroundWorkerCheckProgress(20);
             //WindowsUpdate
 
-            var serviceController = new ServiceController("wuauserv");
-            cI.WauservUp = serviceController.Status == ServiceControllerStatus.Running;
+            using (var serviceController = new ServiceController("wuauserv"))
+            {
+                cI.WauservUp = serviceController.Status == ServiceControllerStatus.Running;
+            }
 
-            var serviceControllerBits = new ServiceController("BITS");
-            cI.BITSUp = serviceControllerBits.Status == ServiceControllerStatus.Running;
+            using (var serviceControllerBits = new ServiceController("BITS"))
+            {
+                cI.BITSUp = serviceControllerBits.Status == ServiceControllerStatus.Running;
+            }
 
             cI.ListActiveProcess = ClientMachineProcessInfo.getWMIProcessMain();
             New_BackgroundWorkerCheckProgress(40);
@@ -1790,7 +1796,7 @@ namespace GalleRex.Code
                     _WithAlert(item.GetType(),
                         !statusValue, item.StatusDescription,
                         "System Information - HDD smartinfo" +
-                        (statusValue ? " - Serial Number " + item.SerialNumber + " Model " + item.Model : string.Empty)),
+                        (!statusValue ? " - Serial Number " + item.SerialNumber + " Model " + item.Model : string.Empty)),
                     typeOfDisk != null
                         ? _WithAlert(typeOfDisk.GetType(),
                             !typeOfDisk.IsRespected(),

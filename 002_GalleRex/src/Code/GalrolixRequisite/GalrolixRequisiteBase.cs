@@ -67,14 +67,15 @@ namespace GalleRex.Code.GalrolixRequisite
                     if (DiscardMessage != null && DiscardMessage.Count > 0)
                     {
                         // With several lines, the first gets one leading space unless it already
-                        // begins with " - ". This edits the stored list, so repeated reads keep
-                        // adding a space.
+                        // begins with " - ". Only a copy is edited, so repeated reads give the same
+                        // text.
+                        var lines = DiscardMessage.ToArray();
                         if (DiscardMessage.Count > 1 && !DiscardMessage[0].StartsWith(" - "))
                         {
-                            DiscardMessage[0] = " " + DiscardMessage[0];
+                            lines[0] = " " + lines[0];
                         }
                         // An empty or null DiscardMessage gives null, not an empty string.
-                        result = string.Join(System.Environment.NewLine, DiscardMessage.ToArray());
+                        result = string.Join(System.Environment.NewLine, lines);
                     }
                 }
                 return result;

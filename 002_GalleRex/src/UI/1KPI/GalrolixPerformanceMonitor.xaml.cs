@@ -527,6 +527,7 @@ namespace GalleRex
                 result[4] = GalrolixVersionsManager.IsOneGalrolixVersion();
                 _processTimer.Stop();
                 App.log.Info("GalrolixVersion time: " + (_processTimer.ElapsedMilliseconds / 1000).ToString() + " seconds");
+                _processTimer.Reset();
 
                 e.Result = result;
             }
@@ -640,13 +641,13 @@ namespace GalleRex
         private void btn_OnMouseEnter(object sender, MouseEventArgs e)
         {
             // OverrideCursor applies to the whole app, so every enter must be matched by a leave
-            // that puts the arrow back.
+            // that clears it.
             Mouse.OverrideCursor = Cursors.Hand;
         }
 
         private void btn_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void BtnClose_OnClick(object sender, RoutedEventArgs e)

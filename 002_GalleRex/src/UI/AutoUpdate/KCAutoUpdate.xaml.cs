@@ -110,6 +110,9 @@ namespace GalleRex
             App.log.Debug(" - Diplay Error: " + errorMessage);
             LbErrorDownload.Text = errorMessage;
             LbErrorDownload.Visibility = Visibility.Visible;
+            // The update can be tried again after any error.
+            Code.UiServices.SetBusyState(false);
+            _setVisibleButtons(Visibility.Visible);
         }
 
         private string _getFileNamePackUpdate(ref string urlUpdate)
@@ -200,7 +203,7 @@ namespace GalleRex
             catch (Exception ex)
             {
                 App.log.Error(ex);
-                _viewErrors("KCUpdate " + GalleRex.Resources.Utils.LocalizationManager.GetResourceText(EnKeyLocalization.FileNotFound.ToString()) + "!");
+                _viewErrors(GalleRex.Resources.Utils.LocalizationManager.GetResourceText(EnKeyLocalization.ErrorInDownloading.ToString()) + ": " + ex.Message);
             }
         }
 
@@ -227,7 +230,7 @@ namespace GalleRex
 
         private void Eh_MouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void KCAutoUpdate_OnLoaded(object sender, RoutedEventArgs e)
@@ -250,7 +253,7 @@ namespace GalleRex
                 var matchingKey = "Software\\TelroVo";
                 var userRoot = Registry.CurrentUser;
 
-                var registryKey = userRoot.OpenSubKey(matchingKey);
+                using var registryKey = userRoot.OpenSubKey(matchingKey);
                 if (registryKey == null)
                     return;
 
@@ -258,7 +261,7 @@ namespace GalleRex
 
                 foreach (var subKeyName in skNames)
                 {
-                    var registryKeyUpgrade = registryKey.OpenSubKey(subKeyName);
+                    using var registryKeyUpgrade = registryKey.OpenSubKey(subKeyName);
                     if (registryKeyUpgrade != null)
                     {
                         if (System.Text.RegularExpressions.Regex.Matches(subKeyName.ToString(),
