@@ -1753,15 +1753,15 @@ namespace GalleRex.Code
             StringBuilder sb = new StringBuilder();
             var row = "<tr><td>{0}</td><td>{1}</td><td>{2}</td><td>{3}</td><td>{4}</td></tr>";
             // Free space in GB and free space in percent are checked separately, so one volume can
-            // add two summary rows.
+            // add two summary rows. Size and FreeSpace are held in MB and shown in GB.
             foreach (GalrolixRequisiteInfoVolumeHDD item in cIforUi.InfoVolumeWmi)
             {
                 sb.Append(string.Format(row,
-                    item.Volume, item.Size,
+                    item.Volume, item.Size / 1024,
 
                     _WithAlert(item.GetType(),
                         !item.IsRespected(),
-                        item.FreeSpace.ToString(),
+                        (item.FreeSpace / 1024).ToString(),
                         "System Information - Volume Information Free Space(GB)"),
 
                     _WithAlert(item.GetType(),

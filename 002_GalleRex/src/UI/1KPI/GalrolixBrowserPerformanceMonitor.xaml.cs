@@ -333,7 +333,8 @@ namespace GalleRex.UI._1KPI
                 }
                 else
                 {
-                    inetOk = true;
+                    // A passed Galrolix test keeps a failed internet result.
+                    inetOk = inetOk ?? true;
                 }
             }
 

@@ -471,8 +471,8 @@ namespace GalleRex
 
             }
 
-            // When both caches are fresh, this second check overwrites the first, so the Galrolix
-            // test result wins. null means neither cache is fresh and nothing has been tested.
+            // When both caches are fresh, a passed Galrolix test keeps a failed internet result.
+            // null means neither cache is fresh and nothing has been tested.
             var infoResultSpeedTestGalrolix = new InfoResultSpeedTest("");
             int numberMinutesCacheSpeedTestGalrolix = int.Parse(GalleRex.Properties.Resources.ResourceManager.GetString(EnKeyResource.NUMBERMINUTESCACHESPEEDTEST.ToString()));
             if (KcGalrolixSpeedTestManager.CacheNotObsoleteInfoSpeedTestGalrolix(infoResultSpeedTestGalrolix, numberMinutesCacheSpeedTestGalrolix, AppConfigManager.FORDEV_NOENCRYPT))
@@ -485,7 +485,7 @@ namespace GalleRex
                 }
                 else
                 {
-                    isResultOK = true;
+                    isResultOK = isResultOK ?? true;
                 }
 
             }
