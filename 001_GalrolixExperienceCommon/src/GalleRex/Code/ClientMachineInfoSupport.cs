@@ -22,7 +22,7 @@ namespace GalleRex.Code
                 var proxyUri = request.Proxy.GetProxy(new Uri(url));
                 // The value is never used; it only forces the proxy lookup, whose failure is then
                 // logged.
-                var proxyUserAndProxyName = proxyUri.DnsSafeHost.ToString();
+                var proxyHost = proxyUri.DnsSafeHost;
                 request.Method = method;
             }
             catch (Exception ex)

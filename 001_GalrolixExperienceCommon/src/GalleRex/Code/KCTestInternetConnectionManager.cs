@@ -21,7 +21,7 @@ namespace GalleRex.Code
       var statuscode = default(HttpStatusCode);
       try
       {
-        logger.Debug("Contacting: " + url.ToString());
+        logger.Debug("Contacting: " + url);
 
         WebRequest request = ClientMachineInfoSupport.CreateWebRequest(url, "HEAD");
 

@@ -20,11 +20,11 @@ namespace GalrolixExperienceCommon.Code
         public bool SkipEncryption { get; set; }
         public string ZipPassword { get; set; }
         /// <summary>
-        /// Must exist: its xml files are archived.
+        /// Its LOG *.txt and xml files are archived; a missing folder is skipped.
         /// </summary>
         public string GalrolixSetupPath { get; set; }
         /// <summary>
-        /// Must exist: deleted when empty.
+        /// Deleted when empty; a missing folder is skipped.
         /// </summary>
         public string OffCatLogDir { get; set; }
         /// <summary>

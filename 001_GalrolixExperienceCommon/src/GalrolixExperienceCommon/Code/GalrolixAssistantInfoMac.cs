@@ -21,9 +21,9 @@ namespace GalrolixExperienceCommon.Code
         // Path is ApplicationData plus "Application Support", the folder the app data is looked up
         // under.
         var appDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Application Support");
-        AddAppDataDir(zipFile, appDataPath.ToString());
+        AddAppDataDir(zipFile, appDataPath);
 
-        AddAssistantDocumentSyncTempList(zipFile, appDataPath.ToString());
+        AddAssistantDocumentSyncTempList(zipFile, appDataPath);
 
         AddLogs(zipFile, "/tmp/kleosassistant_logs", "GalrolixAssistantLogs");
 

@@ -25,7 +25,6 @@ namespace GalrolixExperienceCommon.Code
 
         private static string GetKeykcWebApiHashCode(string urlGetKey, string machineName, string machineId)
         {
-            var HashGenerated = string.Empty;
             // The key text is the server key plus "!" and today's UTC date, e.g. "abc!2024/05/01"
             // with invariant culture, so the hash changes at UTC midnight and matches across
             // client locales.
@@ -34,9 +33,8 @@ namespace GalrolixExperienceCommon.Code
             using (MD5 md5Hash = MD5.Create())
             {
                 // The header carries only this MD5 digest, never the raw key.
-                HashGenerated = HashCodeManager.GetMd5Hash(md5Hash, keywebApi);
+                return HashCodeManager.GetMd5Hash(md5Hash, keywebApi);
             }
-            return HashGenerated;
         }
 
         private static string GetKeykcWebApi(string urlGetKey, string machineName, string machineId)
@@ -78,12 +76,11 @@ namespace GalrolixExperienceCommon.Code
         /// <summary>
         /// Adds the security headers.
         /// </summary>
-        /// <param name="httpRequestHeaders"></param>
-        private static void AddSecurityHeaders(System.Net.Http.Headers.HttpRequestHeaders httpRequestHeaders, string urlGetKeyWebApi, string machineName, string machineId)
+        /// <param name="headers"></param>
+        private static void AddSecurityHeaders(System.Net.Http.Headers.HttpRequestHeaders headers, string urlGetKeyWebApi, string machineName, string machineId)
         {
             // Each signed request first fetches the key over a separate request, so one call to
             // the service costs two round trips.
-            var headers = httpRequestHeaders;
             headers.Add("hostNameKC", machineName);
             headers.Add("machineIdKC", machineId);
             // This must run after the identity headers are added, because the key request sends
@@ -95,7 +92,7 @@ namespace GalrolixExperienceCommon.Code
         /// Gets the download speed of Galrolix (in Mbps).
         /// </summary>
         /// <returns></returns>
-        public static double GetDownlodSpeedofGalrolix(string urlGetKeyWebApi, string urlHostGalrolixServiceTestDownload, TimeSpan timeOutSpeedTestGalrolix, int preGalrolixSpeedDownloadSize, string machineName, string machineId)
+        public static double GetDownloadSpeedOfGalrolix(string urlGetKeyWebApi, string urlHostGalrolixServiceTestDownload, TimeSpan timeOutSpeedTestGalrolix, int preGalrolixSpeedDownloadSize, string machineName, string machineId)
         {
             var result = 0.0;
             byte[] packet = null;
@@ -288,10 +285,10 @@ namespace GalrolixExperienceCommon.Code
         /// </summary>
         /// <param name="password">The password.</param>
         /// <param name="errorsArchive">The errors archive.</param>
-        /// <param name="fileNameGenereted">The file name genereted.</param>
+        /// <param name="fileNameGenerated">The file name generated.</param>
         /// <param name="token">The token.</param>
         /// <returns></returns>
-        public static bool SendErrorsArchive(string password, byte[] errorsArchive, string fileNameGenereted, string token, string urlGetKeyWebApi, string urlPostErrorsArchive, string machineName, string machineId)
+        public static bool SendErrorsArchive(string password, byte[] errorsArchive, string fileNameGenerated, string token, string urlGetKeyWebApi, string urlPostErrorsArchive, string machineName, string machineId)
         {
             var result = false;
             try
@@ -308,7 +305,7 @@ namespace GalrolixExperienceCommon.Code
                     streamContent.Headers.ContentType = new MediaTypeWithQualityHeaderValue("application/octet-stream");
                     // FileName and Token go as default headers on this client, not as headers on
                     // the content.
-                    httpClient.DefaultRequestHeaders.Add("FileName", fileNameGenereted);
+                    httpClient.DefaultRequestHeaders.Add("FileName", fileNameGenerated);
                     httpClient.DefaultRequestHeaders.Add("Token", token);
                     System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                     var response = httpClient.PostAsync(urlPostErrorsArchive, streamContent).Result;
@@ -561,7 +558,7 @@ namespace GalrolixExperienceCommon.Code
                     }
                     // Whatever the body is, it is cached even when empty, and an empty cache is
                     // fetched again on the next call.
-                    _XMLInfoWebApi = Convert.ToString(response.Content.ReadAsStringAsync().Result);
+                    _XMLInfoWebApi = response.Content.ReadAsStringAsync().Result;
                 }
             }
             catch (Exception ex)

@@ -40,7 +40,7 @@ namespace GalrolixExperienceCommon.Code
         /// <summary>
         /// Determines whether [is existing recent zip error log] [the specified last diff.
         /// </summary>
-        /// <param name="numberMinutes">The last diff.</param>
+        /// <param name="numberMinutesArchivelive">The last diff.</param>
         /// <param name="archiveDir"></param>
         /// <returns>
         ///   <c>true</c> if [is existing recent zip error log] [the specified last diff]; otherwise, <c>false</c>.

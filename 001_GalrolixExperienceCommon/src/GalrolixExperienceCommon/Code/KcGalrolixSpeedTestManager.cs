@@ -41,7 +41,7 @@ namespace GalrolixExperienceCommon.Code
                 try
                 {
                     _ReportProgress(0);
-                    info.DownloadSpeed = KCWebAPIManager.GetDownlodSpeedofGalrolix(urlGetKeyWebApi, urlDownload, TimeSpan.FromSeconds(timeout), sizeDownload, machineName, machineId);
+                    info.DownloadSpeed = KCWebAPIManager.GetDownloadSpeedOfGalrolix(urlGetKeyWebApi, urlDownload, TimeSpan.FromSeconds(timeout), sizeDownload, machineName, machineId);
                     _ReportProgress(1);
                     info.UploadSpeed = KCWebAPIManager.GetUploadSpeedOfGalrolix(urlGetKeyWebApi, urlUpload, TimeSpan.FromSeconds(timeout), sizeUpload, machineName, machineId);
                     _ReportProgress(2);
