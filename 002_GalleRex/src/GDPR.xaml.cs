@@ -7,7 +7,7 @@ namespace GalleRex
     public partial class GDPR
     {
         public static string _TITLE = string.Empty;
-        public static bool GDRP_Read = false;
+        public static bool GDPR_Read = false;
 
         public GDPR()
         {

@@ -13,5 +13,5 @@ namespace GalleRex.Code
     /// <summary>
     /// Which graphics card properties a check covers: only memory, only resolution, or both.
     /// </summary>
-    public enum enTypeInfoGraphicCard { OnlyMemory, OnlyResolution, All, OnlyRAM = OnlyMemory }
+    public enum enTypeInfoGraphicCard { OnlyMemory, OnlyResolution, All }
 }

@@ -104,9 +104,9 @@ namespace GalleRex.Code
         public ClientMachineInfo.InfoOffice365Channels Office365Channel { get; set; }
         public List<ClientMachineInfo.InfoMsOfficeAddIn> InfoMsOfficeAddIn { get; set; }
         public List<ClientMachineInfo.InfoCheckResult> InfoWordAutomaticCheckIn { get; set; }
-        public List<ClientMachineInfo.InfoCheckResult> infoInfoOutlooksync { get; set; }
+        public List<ClientMachineInfo.InfoCheckResult> InfoOutlookSync { get; set; }
 
-        public bool WauservUp { get; set; }
+        public bool WuauservUp { get; set; }
         public bool BITSUp { get; set; }
         public List<ProcessInfo> ListActiveProcess { get; set; }
         public List<ClientMachineInfo.InfoWindowsService> InfoWindowsServices { get; set; }

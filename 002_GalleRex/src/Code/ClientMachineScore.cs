@@ -122,7 +122,7 @@ namespace GalleRex.Code
                 Name = name,
                 Metrics = new List<string>(),
                 ExecutionTime = elapsed.TotalSeconds.ToString("0.00", CultureInfo.InvariantCulture) + " s",
-                CompletationStatus = completionStatus
+                CompletionStatus = completionStatus
             };
             try
             {

@@ -440,9 +440,9 @@ namespace GalleRex.Code
             StringBuilder sb = new StringBuilder();
             var row = "<tr><td>{0}</td><td>{1}</td></tr>";
 
-            foreach (var item in cIforUi.infoInfoOutlooksync)
+            foreach (var item in cIforUi.InfoOutlookSync)
             {
-                sb.Append(String.Format(row, item.Result, _WithAlert(cIforUi.infoInfoOutlooksync.GetType(), !item.Result.ToLower().Contains("ok"), item.Description, "System Galrolix - Outlook Syncronization", "")));
+                sb.Append(String.Format(row, item.Result, _WithAlert(cIforUi.InfoOutlookSync.GetType(), !item.Result.ToLower().Contains("ok"), item.Description, "System Galrolix - Outlook Syncronization", "")));
             }
             var endTable = "</tbody></table>";
             var fullTable = a + sb.ToString() + endTable;
@@ -493,7 +493,7 @@ namespace GalleRex.Code
             {
                 // A missing score gives an empty cell, and metrics are joined with ";<br />" so
                 // each one sits on its own line.
-                sb.Append(string.Format(row, item.Name, item.Score.HasValue ? item.Score.Value.ToString() : string.Empty, item.Metrics != null && item.Metrics.Count > 0 ? string.Join(";<br /> ", item.Metrics) : string.Empty, item.ExecutionTime, item.CompletationStatus));
+                sb.Append(string.Format(row, item.Name, item.Score.HasValue ? item.Score.Value.ToString() : string.Empty, item.Metrics != null && item.Metrics.Count > 0 ? string.Join(";<br /> ", item.Metrics) : string.Empty, item.ExecutionTime, item.CompletionStatus));
             }
 
             string endTable = "</tbody></table>";
@@ -1071,7 +1071,7 @@ namespace GalleRex.Code
 
             using (var serviceController = new ServiceController("wuauserv"))
             {
-                cI.WauservUp = serviceController.Status == ServiceControllerStatus.Running;
+                cI.WuauservUp = serviceController.Status == ServiceControllerStatus.Running;
             }
 
             using (var serviceControllerBits = new ServiceController("BITS"))
@@ -1106,7 +1106,7 @@ namespace GalleRex.Code
             New_BackgroundWorkerCheckProgress(20);
 
             cI.InfoWordAutomaticCheckIn = ClientMachineInfo.GetInfoWordAutomaticCheckIn();
-            cI.infoInfoOutlooksync = ClientMachineInfo.GetOutlookSync();
+            cI.InfoOutlookSync = ClientMachineInfo.GetOutlookSync();
 
             //Retrieve Info Saved by user
             cI.InfoGalrolix = ClientMachineGalrolixInfo.GetInfoGalrolixFromClientConfigXML();

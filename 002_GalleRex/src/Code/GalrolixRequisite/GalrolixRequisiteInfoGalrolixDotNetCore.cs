@@ -234,7 +234,7 @@ namespace GalleRex.Code.GalrolixRequisite
                 // memory values, so it must run after those are set. Errors are swallowed.
                 if (InformationThreshold.Count == 0)
                 {
-                    if (TypeInfo == enTypeInfoGraphicCard.OnlyRAM)
+                    if (TypeInfo == enTypeInfoGraphicCard.OnlyMemory)
                         InformationThreshold.Add(ThresholdVIDEOMEMORY.ToString() + " MB");
                     else if (TypeInfo == enTypeInfoGraphicCard.OnlyResolution)
                         InformationThreshold.Add(ThresholdVIDEORESOLUTION.ToString());
@@ -288,7 +288,7 @@ namespace GalleRex.Code.GalrolixRequisite
             get
             {
                 var nameGraphicCard = string.Empty;
-                if (TypeInfo == enTypeInfoGraphicCard.OnlyRAM)
+                if (TypeInfo == enTypeInfoGraphicCard.OnlyMemory)
                     nameGraphicCard = LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixPrerequisites_LabelVideoMemory.ToString());
                 else if (TypeInfo == enTypeInfoGraphicCard.OnlyResolution)
                     nameGraphicCard = LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixPrerequisites_LabelScreenResolution.ToString());
@@ -492,7 +492,7 @@ namespace GalleRex.Code.GalrolixRequisite
             // Differs from IsRespected only in the resolution threshold; the memory check is
             // identical in both.
             bool _isRespected = false;
-            if (TypeInfo == enTypeInfoGraphicCard.OnlyRAM)
+            if (TypeInfo == enTypeInfoGraphicCard.OnlyMemory)
                 _isRespected = isMinimReqVideoMemory;
             else if (TypeInfo == enTypeInfoGraphicCard.OnlyResolution)
                 _isRespected = isMinimReqResolution;
@@ -509,7 +509,7 @@ namespace GalleRex.Code.GalrolixRequisite
         public override bool IsRespected()
         {
             bool _isRespected = false;
-            if (TypeInfo == enTypeInfoGraphicCard.OnlyRAM)
+            if (TypeInfo == enTypeInfoGraphicCard.OnlyMemory)
                 _isRespected = isMinimReqVideoMemory;
             else if (TypeInfo == enTypeInfoGraphicCard.OnlyResolution)
                 _isRespected = isRecommReqResolution;
@@ -531,7 +531,7 @@ namespace GalleRex.Code.GalrolixRequisite
                 DiscardMessage = new List<string>();
                 if (TypeInfo == enTypeInfoGraphicCard.All)
                     DiscardMessage.Add(Name + " has \" Video Memory = " + CurrentVIDEOMEMORY + " MB, Current Resolution = " + CurrentVIDEORESOLUTION + " \"");
-                else if (TypeInfo == enTypeInfoGraphicCard.OnlyRAM)
+                else if (TypeInfo == enTypeInfoGraphicCard.OnlyMemory)
                     DiscardMessage.Add(CurrentVIDEOMEMORY.ToString() + " MB");
                 else if (TypeInfo == enTypeInfoGraphicCard.OnlyResolution)
                     DiscardMessage.Add(CurrentVIDEORESOLUTION.ToString());

@@ -12,6 +12,6 @@ namespace Win32
         public double? Score { get; set; }
         public List<string> Metrics { get; set; }
         public string ExecutionTime { get; set; }
-        public string CompletationStatus { get; set; }
+        public string CompletionStatus { get; set; }
     }
 }

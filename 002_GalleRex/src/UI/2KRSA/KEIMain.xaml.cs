@@ -32,10 +32,10 @@ namespace GalleRex.UI._2KRSA
         {
             App.log.Debug("User Clicked on SUPPORT");
             // The GDPR dialog is shown until the user accepts it once in this session.
-            if (!GDPR.GDRP_Read)
+            if (!GDPR.GDPR_Read)
             {
-                GDPR.GDRP_Read = new GDPR { Owner = this }.ShowDialog() == true;
-                if (!GDPR.GDRP_Read) return;
+                GDPR.GDPR_Read = new GDPR { Owner = this }.ShowDialog() == true;
+                if (!GDPR.GDPR_Read) return;
             }
             // KEIAdv is shown before this window closes, so the application keeps a window open.
             new KEIAdv(CheckBoxOffCat.IsChecked == true).Show();
