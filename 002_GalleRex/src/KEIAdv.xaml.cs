@@ -36,7 +36,6 @@ namespace GalleRex
         private static readonly Key[] _KEYNOTWANTED = new Key[] { Key.Right, Key.Left, Key.Up, Key.Down, Key.Back, Key.End, Key.Delete };
         private String _fileNameGenerated = string.Empty;
         
-        // Methods
         public KEIAdv(bool includeOfficeAnalisys)
         {
 
@@ -225,11 +224,11 @@ namespace GalleRex
                 return;
 
             int    textIntValue;
-            bool   isTokenAlphaOrNumeric          = Int32.TryParse( TxToken.Text, out textIntValue);
+            bool   isTokenNumeric          = Int32.TryParse( TxToken.Text, out textIntValue);
 
             // The placeholder text never parses as a number, so this also keeps the button state
             // unchanged while the placeholder is shown.
-            if (!TxToken.Text.Equals(this._PLACEHOLDER) && isTokenAlphaOrNumeric)
+            if (!TxToken.Text.Equals(this._PLACEHOLDER) && isTokenNumeric)
             {
                 int numberMinutesIncorrectAttempt = Convert.ToInt32(Properties.Resources.ResourceManager.GetString(EnKeyResource.INCORRECTATTEMPTNUMBERMINUTES2.ToString()));
                 int maxNumberIncorrectAttempt     = Convert.ToInt32(Properties.Resources.ResourceManager.GetString(EnKeyResource.MAXNUMBERINCORRECTATTEMPT2.ToString()));
@@ -253,11 +252,10 @@ namespace GalleRex
         }
         private bool _IsKeyNotWantedWithPlaceholder(KeyEventArgs e)
         {
-            var areArrowKey = KEIAdv._KEYNOTWANTED.Contains(e.Key);
-            var isNumericKey    = new Regex("[0-9]+");
-            var isNumeric   = isNumericKey.IsMatch(e.Key.ToString());
+            var isKeyNotWanted = KEIAdv._KEYNOTWANTED.Contains(e.Key);
+            var isNumeric   = _REGEXNumber.IsMatch(e.Key.ToString());
 
-            return (areArrowKey && !isNumeric);
+            return (isKeyNotWanted && !isNumeric);
         }
 
         private void TxTokenOnLostFocus(object sender, RoutedEventArgs routedEventArgs)
@@ -352,9 +350,9 @@ namespace GalleRex
                 // are only logged.
                 if (!string.IsNullOrEmpty(e.Uri.AbsolutePath))
                 {
-                    var exe = e.Uri.OriginalString;
-                    App.log.Debug(" - Starting " + exe);
-                    Process.Start(exe);
+                    var folderPath = e.Uri.OriginalString;
+                    App.log.Debug(" - Starting " + folderPath);
+                    Process.Start(folderPath);
                 }
             }
             catch (Exception ex)
@@ -398,7 +396,7 @@ namespace GalleRex
               
                 // Encryption is skipped only when FORDEV_NOENCRYPT is set at all, whatever its
                 // value.
-                bool skipEncrypt    = (AppConfigManager.FORDEV_NOENCRYPT != null)? true : false;
+                bool skipEncrypt    = AppConfigManager.FORDEV_NOENCRYPT != null;
                 string zipPassword  = Properties.Resources.ResourceManager.GetString(EnKeyResource.SYS_ZIPPASSWORD.ToString());
                 var config = new DataArchiveConfig()
                 {
@@ -439,9 +437,9 @@ namespace GalleRex
         {
             try
             {
-                var machineInfo = ClientMachineInfo.GetMachineName();
+                var machineName = ClientMachineInfo.GetMachineName();
                 var machineId = ClientMachineInfo.GetMachineId();              
-                var resp = KCWebAPIManager.IsValidToken(e.Argument.ToString(), AppConfigManager.URLGETKEYWEBAPI, AppConfigManager.URLVALIDTOKEN, machineInfo, machineId);               
+                var resp = KCWebAPIManager.IsValidToken(e.Argument.ToString(), AppConfigManager.URLGETKEYWEBAPI, AppConfigManager.URLVALIDTOKEN, machineName, machineId);               
                 // Result stays null when the token check returns no value, or when anything
                 // throws; the completed handler treats a null Result as an upload failure and
                 // shows the archive link.
@@ -452,10 +450,9 @@ namespace GalleRex
                     // to a recent cached one; the send button only appears after that worker
                     // finishes.
                     byte[] fileBytesGenerated = File.ReadAllBytes(_fileNameGenerated);
-                    bool uploadedArchive = false;
                     string fileNameWithoutPath = Path.GetFileName(_fileNameGenerated);
-                    uploadedArchive =  KCWebAPIManager.SendErrorsArchive(Properties.Resources.ResourceManager.GetString(EnKeyResource.SYS_ZIPPASSWORD.ToString()), fileBytesGenerated, fileNameWithoutPath,
-                                                        e.Argument.ToString(), AppConfigManager.URLGETKEYWEBAPI, AppConfigManager.URLPOSTERRORSARCHIVE, machineInfo, machineId);
+                    bool uploadedArchive = KCWebAPIManager.SendErrorsArchive(Properties.Resources.ResourceManager.GetString(EnKeyResource.SYS_ZIPPASSWORD.ToString()), fileBytesGenerated, fileNameWithoutPath,
+                                                        e.Argument.ToString(), AppConfigManager.URLGETKEYWEBAPI, AppConfigManager.URLPOSTERRORSARCHIVE, machineName, machineId);
                     // Result layout: index 0 is whether the token was accepted, index 1 is whether
                     // the upload succeeded. worker_RunWorkerSenderCompleted reads it in that
                     // order.

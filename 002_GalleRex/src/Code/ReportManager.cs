@@ -233,7 +233,7 @@ namespace GalleRex.Code
             // Both service calls go to the same status URL and run every time a report is built.
             string webAPIVersion = GalrolixExperienceCommon.Code.KCWebAPIManager.WEBAPIVERSION(AppConfigManager.URLINFOSTATUSWAPI);
             var kcServiceStatus = GalrolixExperienceCommon.Code.KCWebAPIManager.IsEnabledWebAPIService(AppConfigManager.URLINFOSTATUSWAPI) ? "UP" : "DOWN";
-            var currentDotnetReleaseSetup = Properties.Resources.ResourceManager.GetString(EnKeyResource.DOTNETRELEASEKLEOS.ToString());
+            var preDotnetRelease = Properties.Resources.ResourceManager.GetString(EnKeyResource.DOTNETRELEASEKLEOS.ToString());
             var preVersionDotnetGalrolix = Properties.Resources.ResourceManager.GetString(EnKeyResource.DOTNETVERSIONKLEOS.ToString());
             var preVcpp2015 = Properties.Resources.ResourceManager.GetString(EnKeyResource.VCPP2015VERSION.ToString());
             var preIeVersion = Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_IEVERSION.ToString());
@@ -255,7 +255,7 @@ namespace GalleRex.Code
             var preVideoDedicateMemory = Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_VIDEODEDICATEDMEMORY.ToString());
             var preVideoDisplayMemory = Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_VIDEODISPLAYMEMORY.ToString());
             var preVideoAdapterRam = Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_VIDEOADAPTERRAM.ToString());
-            var suggFreeDiskSPacesPerc = Properties.Resources.ResourceManager.GetString(EnKeyResource.SUGG_FREEDISKSPACEPERC.ToString());
+            var suggFreeDiskSpacePerc = Properties.Resources.ResourceManager.GetString(EnKeyResource.SUGG_FREEDISKSPACEPERC.ToString());
             var recommOutlookVersion = Properties.Resources.ResourceManager.GetString(EnKeyResource.RECOMM_OUTLOOKVERSION.ToString());
             var minOutlookVersion = Properties.Resources.ResourceManager.GetString(EnKeyResource.MIN_OUTLOOKVERSION.ToString());
             var recommWordVersion = Properties.Resources.ResourceManager.GetString(EnKeyResource.RECOMM_WORDVERSION.ToString());
@@ -278,7 +278,7 @@ namespace GalleRex.Code
             string urlTestInternetConnection = AppConfigManager.URLSTESTINTERNETCONNECTION.Replace(";", "<br />");
             var ip_galrolix_telrovo_com = AppConfigManager.IPADDRESS_GALROLIX_TELROVO_COM;
             var ip_galrolix2_telrovo_com = AppConfigManager.IPADDRESS_GALROLIX2_TELROVO_COM;
-            string teamViewer_FileVErsion = Properties.Resources.ResourceManager.GetString(EnKeyResource.TEAMVIEWER_FILEVERSION.ToString());
+            string teamViewer_FileVersion = Properties.Resources.ResourceManager.GetString(EnKeyResource.TEAMVIEWER_FILEVERSION.ToString());
             // Must run after every row above has been built, since building the rows is what fills
             // the error and warning lists.
             var error_summary = _buildErrorSummary();
@@ -307,7 +307,7 @@ namespace GalleRex.Code
                 .Replace("{PRE_VIDEODEDICATEDMEMORY}", preVideoDedicateMemory)
                 .Replace("{PRE_VIDEODISPLAYMEMORY}", preVideoDisplayMemory)
                 .Replace("{PRE_VIDEOADAPTERRAM}", preVideoAdapterRam)
-                .Replace("{SUGG_FREEDISKSPACEPERC}", suggFreeDiskSPacesPerc)
+                .Replace("{SUGG_FREEDISKSPACEPERC}", suggFreeDiskSpacePerc)
                 .Replace("{RECOMM_OUTLOOKVERSION}", recommOutlookVersion)
                 .Replace("{RECOMM_WORDVERSION}", recommWordVersion)
                 .Replace("{MIN_WORDVERSION}", minWordVersion)
@@ -315,7 +315,7 @@ namespace GalleRex.Code
                 .Replace("{SUGG_OFFICEBITSNUMBER}", sugg_OfficeBitsNumber)
                 .Replace("{SUGG_MAXDAYSFROMLASTREBOOT}", suggMaxDaysFromLastReboot)
                 .Replace("{URLKLEOSSERVICES}", urlGalrolixServices)
-                .Replace("{DOTNETRELEASEKLEOS}", currentDotnetReleaseSetup)
+                .Replace("{DOTNETRELEASEKLEOS}", preDotnetRelease)
                 .Replace("{DOTNETVERSIONKLEOS}", preVersionDotnetGalrolix)
                 .Replace("{VISUALCPPKLEOS}", preVcpp2015)
                 .Replace("{IEVERSIONKLEOS}", preIeVersion)
@@ -333,7 +333,7 @@ namespace GalleRex.Code
                 .Replace("{URLSTESTINTERNETCONNECTION}", urlTestInternetConnection)
                 .Replace("{IPADDRESS_GALROLIX.TELROVO.COM}", ip_galrolix_telrovo_com)
                 .Replace("{IPADDRESS_GALROLIX2.TELROVO.COM}", ip_galrolix2_telrovo_com)
-                .Replace("{TEAMVIEWER_FILEVERSION}", teamViewer_FileVErsion)
+                .Replace("{TEAMVIEWER_FILEVERSION}", teamViewer_FileVersion)
                 .Replace("{AUTOUPDATE}", AppConfigManager.AUTOUPDATE)
                 .Replace("{ERRORSSUMMARY}", error_summary)
                 .Replace("{INCLUDINGOFFICEANALISY}", " Include Office Analisys: " + (INCLUDEOFFICEANALISYS ? "Yes" : "No"))
@@ -412,8 +412,7 @@ namespace GalleRex.Code
                 sb.Append(String.Format(row, item.Result, _WithAlert(cIforUi.InfoWordAutomaticCheckIn.GetType(), !item.Result.ToLower().Contains("ok"), item.Description, "System Galrolix - Word Automatic CheckIn")));
             }
             var endTable = "</tbody></table>";
-            var fullTable = a + sb.ToString() + endTable;
-            return fullTable;
+            return a + sb.ToString() + endTable;
         }
 
         #endregion
@@ -423,7 +422,7 @@ namespace GalleRex.Code
         /// Same layout and "ok" rule as the Word check-in table, applied to the Outlook sync
         /// results.
         /// </summary>
-        static string _buildHtmlTableInfoInfoOutlooksync(ClientInfo cIforUi)
+        static string _buildHtmlTableOutlookSync(ClientInfo cIforUi)
         {
             string a = "";
 
@@ -445,17 +444,16 @@ namespace GalleRex.Code
                 sb.Append(String.Format(row, item.Result, _WithAlert(cIforUi.InfoOutlookSync.GetType(), !item.Result.ToLower().Contains("ok"), item.Description, "System Galrolix - Outlook Syncronization", "")));
             }
             var endTable = "</tbody></table>";
-            var fullTable = a + sb.ToString() + endTable;
-            return fullTable;
+            return a + sb.ToString() + endTable;
         }
 
         #endregion
         #region "BenchMark"
         /// <summary>
-        /// b is shown as it is, followed by " (s)". No threshold is applied, so this table never
-        /// adds to the summary.
+        /// elapsedTime is shown as it is, followed by " (s)". No threshold is applied, so this table
+        /// never adds to the summary.
         /// </summary>
-        static string _buildHtmlTableBenchmarkKC(string b)
+        static string _buildHtmlTableBenchmarkKC(string elapsedTime)
         {
             string a = "";
             a += "<table class=\"wk-table AllColumn\" style=\"width: 50% !important;\">";
@@ -468,7 +466,7 @@ namespace GalleRex.Code
 
             StringBuilder sb = new StringBuilder();
             var rowBench1 = "<tr><td>{0} (s)</td></tr>";
-            sb.Append(String.Format(rowBench1, b));
+            sb.Append(String.Format(rowBench1, elapsedTime));
             string endTable = "</tbody></table>";
             return a + sb.ToString() + endTable;
         }
@@ -775,7 +773,7 @@ namespace GalleRex.Code
                     // This overwrites Status in place with coloured HTML, so the same in-place
                     // rule as BITS applies.
                     item.Status = _WithAlert(item.GetType(), true,
-                        $"{item.Status}",
+                        item.Status,
                         "Windows Services - Wuauserv");
                 }
                 sb.Append(string.Format(row, item.ServiceName, item.Status, item.StartType));
@@ -845,17 +843,17 @@ namespace GalleRex.Code
             {
                 int releaseDotNetKey = 0;
                 // Fills releaseDotNetKey with the 4.5+ release number and returns its description.
-                string dotNetVErsionDescriptionOrTooltip = GetDotNetVersion.Get45PlusFromRegistry(out releaseDotNetKey);
+                string dotNetVersionDescriptionOrTooltip = GetDotNetVersion.Get45PlusFromRegistry(out releaseDotNetKey);
 
                 // Registry Key reported a lower Release Version
-                if (String.IsNullOrEmpty(dotNetVErsionDescriptionOrTooltip) || releaseDotNetKey <= Convert.ToInt32(Properties.Resources.ResourceManager.GetString(EnKeyResource.DOTNETRELEASEKLEOS.ToString())))
+                if (String.IsNullOrEmpty(dotNetVersionDescriptionOrTooltip) || releaseDotNetKey <= Convert.ToInt32(Properties.Resources.ResourceManager.GetString(EnKeyResource.DOTNETRELEASEKLEOS.ToString())))
                 {
                     // Try to retrieve all installed version
                     ret = ".NET Framework Version:" + GetDotNetVersion.GetFrameworkVersions1To4FromRegistry();
                 }
                 else
                 {
-                    ret = dotNetVErsionDescriptionOrTooltip;
+                    ret = dotNetVersionDescriptionOrTooltip;
                 }
             }
             catch (Exception e)
@@ -977,8 +975,8 @@ namespace GalleRex.Code
                 var galrolixCountry = "Germany";
                 // Int32.Parse throws if a resource is missing or not numeric, which stops the
                 // whole report.
-                var minGalrolixSpeedDownload = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_SPEEDTESTMINDOWNLOAD.ToString()));
-                var minGalrolixSpeedUpload = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_SPEEDTESTMINUPLOAD.ToString()));
+                var minSpeedTestDownload = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_SPEEDTESTMINDOWNLOAD.ToString()));
+                var minSpeedTestUpload = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_SPEEDTESTMINUPLOAD.ToString()));
 
                 var configUrl = ConfigurationManager.AppSettings["speedtestConfigUrl"];
                 var serverUrl = ConfigurationManager.AppSettings["speedtestServerUrl"];
@@ -988,7 +986,7 @@ namespace GalleRex.Code
 
                 // Runs the test and stores its result in a static property, which is read right
                 // after.
-                KcSpeedTestManager.IsMinimumSpeedTest(galrolixCountry, minGalrolixSpeedDownload, minGalrolixSpeedUpload, configUrl, serverUrl, numberMinutesCacheSpeedTest, AppConfigManager.FORDEV_NOENCRYPT);
+                KcSpeedTestManager.IsMinimumSpeedTest(galrolixCountry, minSpeedTestDownload, minSpeedTestUpload, configUrl, serverUrl, numberMinutesCacheSpeedTest, AppConfigManager.FORDEV_NOENCRYPT);
                 cI.CurrentInfoResultSpeedTestInternet = KcSpeedTestManager.CurrentInfoResultSpeedTestInternet;
 
                 // Weight 200 at Total 1700 gives about 11.76 percent: 11 ticks, about 1.1 s of
@@ -1024,14 +1022,14 @@ namespace GalleRex.Code
                     var machineName = ClientMachineInfo.GetMachineName();
                     var machineId = ClientMachineInfo.GetMachineId();
 
-                    var privateKey = AppConfigManager.FORDEV_NOENCRYPT;
+                    var forDevNoEncrypt = AppConfigManager.FORDEV_NOENCRYPT;
                     #endregion
                     KcGalrolixSpeedTestManager.BackgroundWorker = _BackgroundWorker;
                     KcGalrolixSpeedTestManager.BackgroundWorkerInitSize = 62;
                     KcGalrolixSpeedTestManager.IsMinimumSpeedTest(kcURL, speedTestGalrolixUrlDwn, speedTestGalrolixUrlUpl,
                             speedTestGalrolixSizeDownload, speedTestGalrolixSizeUpload, speedTestGalrolixTimeout,
                             minkleosSpeedDownload, minkleosSpeedUpload, numberMinutesCacheSpeedTestGalrolix,
-                            machineName, machineId, privateKey);
+                            machineName, machineId, forDevNoEncrypt);
                     cI.CurrentInfoResultSpeedTestGalrolix = KcGalrolixSpeedTestManager.CurrentInfoResultSpeedTestGalrolix;
 
                     New_BackgroundWorkerCheckProgress(200);
@@ -1191,12 +1189,12 @@ namespace GalleRex.Code
             {
                 sb.Append(String.Format(rowSpeed, "SpeedTest.net(*)",
                     _WithAlert(cIforUi.CurrentInfoResultSpeedTestInternet.GetType(),
-                        !((InfoResultSpeedTest)cIforUi.CurrentInfoResultSpeedTestInternet).IsSpeedDownloadOk,
-                        Convert.ToString(((InfoResultSpeedTest)cIforUi.CurrentInfoResultSpeedTestInternet).DownloadSpeed, CultureInfo.InvariantCulture),
+                        !cIforUi.CurrentInfoResultSpeedTestInternet.IsSpeedDownloadOk,
+                        Convert.ToString(cIforUi.CurrentInfoResultSpeedTestInternet.DownloadSpeed, CultureInfo.InvariantCulture),
                         "System Information - SpeedTest.net Speed Download"),
                     _WithAlert(cIforUi.CurrentInfoResultSpeedTestInternet.GetType(),
-                        !((InfoResultSpeedTest)cIforUi.CurrentInfoResultSpeedTestInternet).IsSpeedUploadOk,
-                        Convert.ToString(((InfoResultSpeedTest)cIforUi.CurrentInfoResultSpeedTestInternet).UploadSpeed, CultureInfo.InvariantCulture),
+                        !cIforUi.CurrentInfoResultSpeedTestInternet.IsSpeedUploadOk,
+                        Convert.ToString(cIforUi.CurrentInfoResultSpeedTestInternet.UploadSpeed, CultureInfo.InvariantCulture),
                         "System Information - SpeedTest.net Speed Upload")));
             } else
             {
@@ -1236,12 +1234,12 @@ namespace GalleRex.Code
 
             string tablesStrings = "<table class=\"wk-table legend\" style=\"width: 35% !important;\" ><thead><tr><th colspan=\"2\" > SpeedTest.net(*) </th></tr></thead><tbody>";
             var row = "<tr><td  >{0}</td><td >{1}</td></tr>";
-            StringBuilder sbError = new StringBuilder();
-            sbError.Append(String.Format(row, "Server", cIforUi.CurrentInfoResultSpeedTestInternet != null ? cIforUi.CurrentInfoResultSpeedTestInternet.Server : string.Empty));
-            sbError.Append(String.Format(row, "Sponsor", cIforUi.CurrentInfoResultSpeedTestInternet != null ? cIforUi.CurrentInfoResultSpeedTestInternet.Sponsor : string.Empty));
-            sbError.Append(String.Format(row, "Country", cIforUi.CurrentInfoResultSpeedTestInternet != null ? cIforUi.CurrentInfoResultSpeedTestInternet.Country : string.Empty));
-            sbError.Append(String.Format(row, "Latency", cIforUi.CurrentInfoResultSpeedTestInternet != null ? cIforUi.CurrentInfoResultSpeedTestInternet.Latency : string.Empty));
-            var firstTable = tablesStrings + sbError.ToString() + "</tbody></table>";
+            StringBuilder sbServer = new StringBuilder();
+            sbServer.Append(String.Format(row, "Server", cIforUi.CurrentInfoResultSpeedTestInternet != null ? cIforUi.CurrentInfoResultSpeedTestInternet.Server : string.Empty));
+            sbServer.Append(String.Format(row, "Sponsor", cIforUi.CurrentInfoResultSpeedTestInternet != null ? cIforUi.CurrentInfoResultSpeedTestInternet.Sponsor : string.Empty));
+            sbServer.Append(String.Format(row, "Country", cIforUi.CurrentInfoResultSpeedTestInternet != null ? cIforUi.CurrentInfoResultSpeedTestInternet.Country : string.Empty));
+            sbServer.Append(String.Format(row, "Latency", cIforUi.CurrentInfoResultSpeedTestInternet != null ? cIforUi.CurrentInfoResultSpeedTestInternet.Latency : string.Empty));
+            var firstTable = tablesStrings + sbServer.ToString() + "</tbody></table>";
 
             string a1 = "<table class=\"wk-table\"><thead><tr><th colspan=\"2\" >Internet Connection</th></tr></thead><tbody>";
             StringBuilder sb1 = new StringBuilder();
@@ -1278,7 +1276,7 @@ namespace GalleRex.Code
             // The values are HTML-encoded and the keys are not. A null value throws on ToString.
             foreach (KeyValuePair<string, object> keyValue in cIforUi.InfoUserAccessControl.Options)
             {
-                sb.Append(String.Format(row, keyValue.Key.ToString(), WebUtility.HtmlEncode(keyValue.Value.ToString())));
+                sb.Append(String.Format(row, keyValue.Key, WebUtility.HtmlEncode(keyValue.Value.ToString())));
 
             }
 
@@ -1287,7 +1285,7 @@ namespace GalleRex.Code
             return a + sb.ToString() + endTable;
         }
         #endregion
-        #region ""InternationalOptions"
+        #region InternationalOptions
         static string _buildHtmlTableInternationalOptions(ClientInfo cIforUi)
         {
             var list = cIforUi.InfoInternationalOptions.Options;
@@ -1466,7 +1464,7 @@ namespace GalleRex.Code
             }
             string firstTable = tablesStrings + sb.ToString() + "</tbody></table>";
 
-            var sndTableString =
+            var compatibilityModeTableHead =
                 @"<div class=""wk-field-header"" style=""margin-top:25px""><label style=""font-size:14px""><strong>Galrolix File in compatibility Mode</strong></label></div><table class=""wk-table""><thead><tr><th>File Name</th><th>CompatibilityMode</th><th>Installed</th><th>InstallationType</th></tr></thead><tbody>";
             StringBuilder sb1 = new StringBuilder();
             var row1 = "<tr><td>{0}</td><td>{1}</td><td>{2}</td><td>{3}</td></tr>";
@@ -1477,15 +1475,15 @@ namespace GalleRex.Code
                 sb1.Append(String.Format(row1, _WithAlert(item.GetType(),
                     item.IsResourceGalrolix, WebUtility.HtmlEncode(item.FullFileName.Trim()), "Galrolix File in compatibility Mode"), item.SettingsMode, item.Exists ? "Yes" : "No", item.Type));
             }
-            string secondTable = sndTableString + sb1.ToString() + "</tbody></table>";
+            string secondTable = compatibilityModeTableHead + sb1.ToString() + "</tbody></table>";
 
-            var sndTable = @"<div class=""wk-field-header"" style=""margin-top:25px""><label style=""font-size:14px""><strong>Word Automatic CheckIn</strong></label></div>" + _buildHtmlTableWordAutomaticCheckIn(cIforUi);
+            var wordCheckInTable = @"<div class=""wk-field-header"" style=""margin-top:25px""><label style=""font-size:14px""><strong>Word Automatic CheckIn</strong></label></div>" + _buildHtmlTableWordAutomaticCheckIn(cIforUi);
 
-            var sndTable1 = @"<div class=""wk-field-header"" style=""margin-top:25px""><label style=""font-size:14px""><strong>Outlook Syncronization</strong></label></div>" + _buildHtmlTableInfoInfoOutlooksync(cIforUi);
+            var outlookSyncTable = @"<div class=""wk-field-header"" style=""margin-top:25px""><label style=""font-size:14px""><strong>Outlook Syncronization</strong></label></div>" + _buildHtmlTableOutlookSync(cIforUi);
 
             // The compatibility-mode table is placed after the Word and Outlook tables even though
             // it is built before them.
-            return firstTable + sndTable + sndTable1 + secondTable;
+            return firstTable + wordCheckInTable + outlookSyncTable + secondTable;
         }
 
         static string _buildHtmlTableSystemGalrolix1(ClientInfo cIforUi)
@@ -1494,16 +1492,16 @@ namespace GalleRex.Code
                                  "</th>" + "<th>" + "UserName" + "</th><th style=\"text-align: center;\">" + "GalleRex"
                                  + @"</th></tr></thead><tbody>";
 
-            StringBuilder sbError =
+            StringBuilder sbKeiValue =
                 new StringBuilder();
 
-            var rowError =
+            var rowKeiValue =
                 "<tr><td>{0}</td><td>{1}</td><td  style=\"text-align: center;\" >{2}</td></tr>";
 
             // Null office or user name is shown as "Not Saved by EndUser". An index above zero is
             // shown as a number. Otherwise the description is shown, flagged only when the value
             // is exactly -3.
-            sbError.Append(String.Format(rowError,
+            sbKeiValue.Append(String.Format(rowKeiValue,
                 cIforUi.InfoGalrolix.Office == null
                     ? "Not Saved by EndUser"
                     : cIforUi.InfoGalrolix.Office,
@@ -1516,19 +1514,19 @@ namespace GalleRex.Code
                         cIforUi.InfoGalrolix.InfoKeiValue.KeiValue == -3,
                         cIforUi.InfoGalrolix.InfoKeiValue.KeiValueDescription, "System Galrolix")));
 
-            string firstTable = tablesStrings + sbError.ToString() + "</tbody></table>";
+            string firstTable = tablesStrings + sbKeiValue.ToString() + "</tbody></table>";
 
             #region " INFO FRONTEND KLEOSPAGES"
-            string tablesStrings4 = @"<div class=""wk-field-header"" style=""margin-top:0px""><label style=""font-size:14px""><strong>Galrolix Front-End Services</strong></label></div><table class=""wk-table""><thead><tr><th>" + "Service" +
+            string tablesStringsFrontEnd = @"<div class=""wk-field-header"" style=""margin-top:0px""><label style=""font-size:14px""><strong>Galrolix Front-End Services</strong></label></div><table class=""wk-table""><thead><tr><th>" + "Service" +
                                  "</th>" + "<th>" + "Status" + "</th>" + "<th>" + "IPAddress" + "</th></tr>"
                                  + @"</thead><tbody>";
-            StringBuilder sbError4 = new StringBuilder();
-            var rowError4 = "<tr><td>{0}</td><td>{1}</td><td>{2}</td></tr>";
+            StringBuilder sbFrontEndServices = new StringBuilder();
+            var rowFrontEndService = "<tr><td>{0}</td><td>{1}</td><td>{2}</td></tr>";
             foreach (InfoUrlGalrolixService item in cIforUi.InfoUrlGalrolixServices)
             {
                 // Two separate checks per service: status must equal "OK" exactly
                 // (case-sensitive), and the resolved IP must match what is expected.
-                sbError4.Append(String.Format(rowError4, item.UrlGalrolixService,
+                sbFrontEndServices.Append(String.Format(rowFrontEndService, item.UrlGalrolixService,
                     _WithAlert(item.GetType(),
                         !item.Status.Equals("OK"),
                         item.Status, "System Galrolix - " + item.Name + ", Status: "),
@@ -1536,24 +1534,24 @@ namespace GalleRex.Code
                         !item.IsCorrectIPAddress,
                         item.IPAddress, "System Galrolix - " + item.Name + ", IPAddress: ")));
             }
-            string secondTable = tablesStrings4 + sbError4 + "</tbody></table>";
+            string secondTable = tablesStringsFrontEnd + sbFrontEndServices + "</tbody></table>";
             #endregion
 
             #region "INFO GALROLIX INSTALLED VERSION"
-            string tablesStrings5 = @"<div class=""wk-field-header"" style=""margin-top:0px""><label style=""font-size:14px""><strong>Galrolix Installed Versions</strong></label></div><table class=""wk-table""><thead><tr><th>" + "Product" + "</th>" +
+            string tablesStringsInstalledVersions = @"<div class=""wk-field-header"" style=""margin-top:0px""><label style=""font-size:14px""><strong>Galrolix Installed Versions</strong></label></div><table class=""wk-table""><thead><tr><th>" + "Product" + "</th>" +
                                       "<th>" + "Country" + "</th>" +
                                       "<th>" + "Version" + "</th>" +
                                       "</tr>"
                                       + @"</thead><tbody>";
-            StringBuilder sbError5 = new StringBuilder();
-            var rowError5 = "<tr><td>{0}</td><td>{1}</td><td>{2}</td></tr>";
+            StringBuilder sbInstalledVersions = new StringBuilder();
+            var rowInstalledVersion = "<tr><td>{0}</td><td>{1}</td><td>{2}</td></tr>";
             foreach (GalrolixVersions item in cIforUi.GalrolixVersions)
             {
-                sbError5.Append(String.Format(rowError5, item.ProductName, item.Country, item.Version));
+                sbInstalledVersions.Append(String.Format(rowInstalledVersion, item.ProductName, item.Country, item.Version));
             }
-            string fifthTable = tablesStrings5 + sbError5 + "</tbody></table>";
+            string installedVersionsTable = tablesStringsInstalledVersions + sbInstalledVersions + "</tbody></table>";
             #endregion
-            return firstTable + secondTable + fifthTable;
+            return firstTable + secondTable + installedVersionsTable;
         }
         /// <summary>
         /// SYSTEM INFORMATION
@@ -1595,8 +1593,7 @@ namespace GalleRex.Code
                 // The summary title names only the failing parts, e.g. "Graphic Card Memory,
                 // Resolution" when both fail, or "Graphic Card , Resolution" when only resolution
                 // fails.
-                resultGraphicCardComposed =
-                     resultGraphicCardComposed = _WithAlert(cIforUi.GraphicCardMemory.GetType(),
+                resultGraphicCardComposed = _WithAlert(cIforUi.GraphicCardMemory.GetType(),
                                 !ifMemoryRespected || !cIforUi.GraphicCardResolution.IsRespected(),
                                 cIforUi.GraphicCardText, "System Information - Graphic Card " +
                                 (!ifMemoryRespected ? "Memory" : string.Empty)
@@ -1607,8 +1604,7 @@ namespace GalleRex.Code
                       Int32.Parse(cIforUi.GraphicCardResolution.CurrentVerticalResolution.ToString()) < Int32.Parse(cIforUi.GraphicCardResolution.ThresholdVerticalVIDEORESOLUTION.ToString())
                       )
             {
-                resultGraphicCardComposed =
-                 resultGraphicCardComposed = _WithWarning(cIforUi.GraphicCardMemory.GetType(),
+                resultGraphicCardComposed = _WithWarning(cIforUi.GraphicCardMemory.GetType(),
                             !ifMemoryRespected || !cIforUi.GraphicCardResolution.IsRespected(),
                             cIforUi.GraphicCardText, "System Information - Graphic Card " +
                             (!ifMemoryRespected ? "Memory" : string.Empty)
@@ -1616,8 +1612,7 @@ namespace GalleRex.Code
             }
             else
             {
-                resultGraphicCardComposed =
-                        resultGraphicCardComposed = _WithAlert(cIforUi.GraphicCardMemory.GetType(),
+                resultGraphicCardComposed = _WithAlert(cIforUi.GraphicCardMemory.GetType(),
                                 !ifMemoryRespected || !cIforUi.GraphicCardResolution.IsRespected(),
                                 cIforUi.GraphicCardText, "System Information - Graphic Card " +
                                 (!ifMemoryRespected ? "Memory" : string.Empty)
@@ -1643,9 +1638,9 @@ namespace GalleRex.Code
             !bitnessOS.IsRespected(),
             bitnessOS.BitNess.ToString(), "System Information -  Operating System Bitness");
             resultBitnessOsComposed += !String.IsNullOrEmpty(cIforUi.OperatingSystem.WinVer_Version)
-                ? " - Version " + cIforUi.OperatingSystem.WinVer_Version.ToString() : string.Empty;
+                ? " - Version " + cIforUi.OperatingSystem.WinVer_Version : string.Empty;
             resultBitnessOsComposed += !String.IsNullOrEmpty(cIforUi.OperatingSystem.WinVer_OSBuild)
-                ? " - Build " + cIforUi.OperatingSystem.WinVer_OSBuild.ToString() : string.Empty;
+                ? " - Build " + cIforUi.OperatingSystem.WinVer_OSBuild : string.Empty;
 
             string resultOs = string.Empty;
             // int.Parse throws if BuildNumber is not numeric. Below the minimum build the OS is
@@ -1667,25 +1662,25 @@ namespace GalleRex.Code
             sb.Append(String.Format(row, "Operating System", resultOs));
             sb.Append(String.Format(row, "BootupState", cIforUi.InfoComputerSystemTimeZone.BootupState));
 
-            string byMB = string.Empty;
+            string installedMemoryCell = string.Empty;
             // Memory uses the same minimum/recommended/other levels as OS and graphics.
             // TotalInstalled is parsed back from its own current-culture ToString, while the
             // resource threshold is parsed with the current culture too.
             if (Double.Parse(cIforUi.InfoRamStatusMEMORYMINREC.TotalInstalled.ToString()) < Double.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_MEMORYMIN.ToString())))
             {
-                byMB = _WithAlert(cIforUi.InfoRamStatusMEMORYMINREC.GetType(),
+                installedMemoryCell = _WithAlert(cIforUi.InfoRamStatusMEMORYMINREC.GetType(),
                             !cIforUi.InfoRamStatusMEMORYMINREC.IsRespected(),
                             Convert.ToString(cIforUi.InfoRamStatusMEMORYMINREC.TotalInstalled, CultureInfo.InvariantCulture), "System Information - Total Installed Memory(GB)");
             }
             else if (Double.Parse(cIforUi.InfoRamStatusMEMORYMINREC.TotalInstalled.ToString()) < Double.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_MEMORYRECOMM.ToString())))
             {
-                byMB = _WithWarning(cIforUi.InfoRamStatusMEMORYMINREC.GetType(),
+                installedMemoryCell = _WithWarning(cIforUi.InfoRamStatusMEMORYMINREC.GetType(),
                             !cIforUi.InfoRamStatusMEMORYMINREC.IsRespectedRecomm(),
                             Convert.ToString(cIforUi.InfoRamStatusMEMORYMINREC.TotalInstalled, CultureInfo.InvariantCulture), "System Information - Total Installed Memory(GB)");
             }
             else
             {
-                byMB = _WithAlert(cIforUi.InfoRamStatusMEMORYMINREC.GetType(),
+                installedMemoryCell = _WithAlert(cIforUi.InfoRamStatusMEMORYMINREC.GetType(),
                             !cIforUi.InfoRamStatusMEMORYMINREC.IsRespected(),
                             Convert.ToString(cIforUi.InfoRamStatusMEMORYMINREC.TotalInstalled, CultureInfo.InvariantCulture), "System Information - Total Installed Memory(GB)");
 
@@ -1696,14 +1691,14 @@ namespace GalleRex.Code
 
             // Installed memory takes the three-level colouring. Free memory has its own red/none
             // check, and the total is shown as it is.
-            string third = string.Format("Installed: {0} GB - Total : {1} GB - Free : {2} GB",
-              byMB,
+            string memoryRamCell = string.Format("Installed: {0} GB - Total : {1} GB - Free : {2} GB",
+              installedMemoryCell,
               Convert.ToString(cIforUi.InfoRamStatusMEMORYMINREC.Total, CultureInfo.InvariantCulture),
                _WithAlert(cIforUi.InfoRamStatusMEMORYFreeMIN.GetType(),
                             !cIforUi.InfoRamStatusMEMORYFreeMIN.IsRespected(),
                             Convert.ToString(cIforUi.InfoRamStatusMEMORYFreeMIN.TotalFree, CultureInfo.InvariantCulture), "System Information - Total Free Memory(GB)"));
 
-            sb.Append(String.Format(row, "Memory RAM", third));
+            sb.Append(String.Format(row, "Memory RAM", memoryRamCell));
             sb.Append(String.Format(row, "Last Window Update", _WithAlert(cIforUi.LastWinUpdateItem.GetType(),
                         cIforUi.LastWinUpdateItem.Obsolete, cIforUi.LastWinUpdateItem.TitleForReport, "System Information - Last Window Update")));
             sb.Append(String.Format(row, "InstallDate", cIforUi.InfoSystemUptime.InstallDate));
@@ -1773,7 +1768,7 @@ namespace GalleRex.Code
             string firstTable = tablesStrings + sb.ToString() + "</tbody></table>";
 
             #region "ROW 2.N SMARTINFO HDD"
-            string sndTable1 = @"<div class=""wk-field-header"" style=""margin-top:25px""><label style=""font-size:14px""><strong>HDD smartinfo</strong></label></div>" + @"<table class=""wk-table""><thead><tr><th >" + "Serial Number" + "</th>" + "<th>" + "Model" + "</th><th>" + "Status" + "</th>" + "<th>" + "Type Of Disk" + @"</th></tr></thead><tbody>";
+            string smartInfoTableHead = @"<div class=""wk-field-header"" style=""margin-top:25px""><label style=""font-size:14px""><strong>HDD smartinfo</strong></label></div>" + @"<table class=""wk-table""><thead><tr><th >" + "Serial Number" + "</th>" + "<th>" + "Model" + "</th><th>" + "Status" + "</th>" + "<th>" + "Type Of Disk" + @"</th></tr></thead><tbody>";
 
 
             StringBuilder sb1 = new StringBuilder();
@@ -1805,13 +1800,13 @@ namespace GalleRex.Code
                         : unknownTypeOfDisk));
 
             }
-            string secondTable = sndTable1 + sb1.ToString() + "</tbody></table>";
+            string secondTable = smartInfoTableHead + sb1.ToString() + "</tbody></table>";
             #endregion
 
             #region  "ROW 3.N ANTIVIRUS"
             //************************ ROW 3.N ANTIVIRUS ************************//
 
-            string thirdTables = @"<div class=""wk-field-header"" style=""margin-top:25px""><label style=""font-size:14px""><strong>Antivirus</strong></label></div>" + @"<table class=""wk-table""><thead><tr><th >" + "Name" + "</th>" + "<th>" + "State" + @"</th></tr></thead><tbody>";
+            string antivirusTableHead = @"<div class=""wk-field-header"" style=""margin-top:25px""><label style=""font-size:14px""><strong>Antivirus</strong></label></div>" + @"<table class=""wk-table""><thead><tr><th >" + "Name" + "</th>" + "<th>" + "State" + @"</th></tr></thead><tbody>";
 
 
             StringBuilder sb2 = new StringBuilder();
@@ -1830,17 +1825,17 @@ namespace GalleRex.Code
             {
                 sb2.Append(string.Format(row2, item.DisplayName, item.State));
             }
-            string thirdTable = thirdTables + sb2.ToString() + "</tbody></table>";
+            string thirdTable = antivirusTableHead + sb2.ToString() + "</tbody></table>";
             #endregion
 
-            string secondStringTable =
+            string speedTestTable =
                     @"<div class=""wk-field-header"" style=""margin-top:25px""><label style=""font-size:14px""><strong>SpeedTest</strong></label></div>"
                  + _buildHtmlTableSpeedTest(cIforUi);
 
-            var sndTable2 = @"<div class=""wk-field-header"" style=""margin-top:25px""><label style=""font-size:14px""><strong>Time information</strong></label></div>" + _buildHtmlTableTimeInformation(cIforUi);
+            var timeInformationTable = @"<div class=""wk-field-header"" style=""margin-top:25px""><label style=""font-size:14px""><strong>Time information</strong></label></div>" + _buildHtmlTableTimeInformation(cIforUi);
 
 
-            return firstTable + secondTable + thirdTable + secondStringTable + sndTable2;
+            return firstTable + secondTable + thirdTable + speedTestTable + timeInformationTable;
 
         }
 
@@ -1923,13 +1918,12 @@ namespace GalleRex.Code
                 try
                 {
                     string elementHttpErrorOrange = "#ea8f00";
-                    Type currentType = reqObjectType;
 
-                    if (currentType.CustomAttributes.Any() && currentType.CustomAttributes.ElementAt(0) != null)
+                    if (reqObjectType.CustomAttributes.Any() && reqObjectType.CustomAttributes.ElementAt(0) != null)
                     {
-                        if (currentType.CustomAttributes.ElementAt(0).ConstructorArguments.Count > 0)
+                        if (reqObjectType.CustomAttributes.ElementAt(0).ConstructorArguments.Count > 0)
                         {
-                            var alertType = (AlertColor)currentType.CustomAttributes.ElementAt(0).ConstructorArguments[0].Value;
+                            var alertType = (AlertColor)reqObjectType.CustomAttributes.ElementAt(0).ConstructorArguments[0].Value;
                             alertColor = alertType;
                             if (alertType.Equals(AlertColor.Orange))
                             {
