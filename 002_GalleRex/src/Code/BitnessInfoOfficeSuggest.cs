@@ -68,17 +68,15 @@ namespace GalleRex.Code
         /// </summary>
         public bool IsCurrentWordBitnessGalrolixCompliant()
         {
-            bool isBitnessGalrolixCompliant = false;
             if (InfoMsWord == null || string.IsNullOrEmpty(InfoMsWord.Bitness))
-                return isBitnessGalrolixCompliant;
+                return false;
             string modernOfficeBitness = Properties.Resources.ResourceManager.GetString(EnKeyResource.SUGG_OFFICEBITSNUMBER.ToString());
             return InfoMsWord.Bitness.Equals(modernOfficeBitness);
         }
         public bool IsCurrentOutLookBitnessGalrolixCompliant()
         {
-            bool isBitnessGalrolixCompliant = false;
             if (InfoMsOutLook == null || string.IsNullOrEmpty(InfoMsOutLook.Bitness))
-                return isBitnessGalrolixCompliant;
+                return false;
             string modernOfficeBitness = Properties.Resources.ResourceManager.GetString(EnKeyResource.SUGG_OFFICEBITSNUMBER.ToString());
             return InfoMsOutLook.Bitness.Equals(modernOfficeBitness);
         }

@@ -41,7 +41,7 @@ namespace GalleRex.Code
                 //https://msdn.microsoft.com/en-us/library/aa394239(v=vs.85).aspx
                 var baseObj =
                     (from ManagementObject x in
-                         new ManagementObjectSearcher("SELECT Caption,BuildNumber,ServicePackMajorVersion,ServicePackMinorVersion,OSLanguage,Version FROM Win32_OperatingSystem").Get().Cast<ManagementObject>()
+                         new ManagementObjectSearcher("SELECT Caption,BuildNumber,ServicePackMajorVersion,ServicePackMinorVersion,OSLanguage,Version FROM Win32_OperatingSystem").Get()
                      select x).FirstOrDefault();
 
                 if (baseObj != null)
@@ -82,7 +82,7 @@ namespace GalleRex.Code
                                 {
                                     osBuild = Convert.ToString(key.GetValue("CurrentBuild"));
                                 }
-                                decimal osUbr = new decimal();
+                                decimal osUbr = 0;
                                 if (key.GetValue("UBR") != null)
                                 {
                                     osUbr = Convert.ToDecimal(key.GetValue("UBR"));
@@ -148,7 +148,7 @@ namespace GalleRex.Code
         private static void _generateFileOffx(string officeTool, string officeToolVersion)
         {
 
-            if (!(JustCreatedOffxCat(officeTool)))
+            if (!JustCreatedOffxCat(officeTool))
             {
                 //OFFCATCMD -dat WK_CHECK.<APPLICATION>-<PCNAME>_<USERNAME>.YYYYMMDDHHMMSS.offx -cfg <APPLICATION> -gs MAJORVERSION <31 or 25> -AE -PIIAck -NoRTS
                 var fullpathFileOffx = Path.Combine(ProgramPath.OffCatLogDir, "WK_Check." + officeTool + "-" + ClientMachineInfo.GetMachineName() + "_" + ClientMachineInfo.GetUserName() + "." + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + ".offx");
@@ -364,7 +364,7 @@ namespace GalleRex.Code
 
                 foreach (XElement element in listDisplayTab)
                 {
-                    if (!(element.Value.ToUpper().StartsWith(word2Test)))
+                    if (!element.Value.ToUpper().StartsWith(word2Test))
                     {
                         response.Add(element.Value);
                     }
@@ -541,14 +541,14 @@ namespace GalleRex.Code
                 int cTarjetasGraficas = results.Count;
                 foreach (ManagementObject mo in results)
                 {
-                    var multi = mo.Properties["Availability"].Value as UInt16?;
+                    var availability = mo.Properties["Availability"].Value as UInt16?;
                     // With several adapters only those whose Availability is 3 (running, full
                     // power) are read. Each one overwrites the previous, so the last match wins,
                     // and if none match gc keeps its defaults.
                     if (cTarjetasGraficas > 1)
                     {
 
-                        if (multi.HasValue && multi.Value == 3) //Availability –3 (0x3)–Running or Full Power -  The device is running and at full power.
+                        if (availability.HasValue && availability.Value == 3) //Availability –3 (0x3)–Running or Full Power -  The device is running and at full power.
                         {
                             uint AdapterRAM = 0;
                             var value = mo.Properties["AdapterRAM"].Value as UInt32?;
@@ -583,12 +583,12 @@ namespace GalleRex.Code
                         gc.VideoModeDescription = mo.Properties["VideoModeDescription"].Value as string;
                         gc.CurrentAdapterRAM = AdapterRAM;
                         var CurrentVerticalResolution = mo.Properties["CurrentVerticalResolution"].Value as UInt32?;
-                        if (CurrentVerticalResolution.HasValue && CurrentVerticalResolution.HasValue)
+                        if (CurrentVerticalResolution.HasValue)
                         {
                             gc.CurrentVerticalResolution = (uint)mo.Properties["CurrentVerticalResolution"].Value;
                         }
                         var CurrentHorizontalResolution = mo.Properties["CurrentHorizontalResolution"].Value as UInt32?;
-                        if (CurrentHorizontalResolution.HasValue && CurrentHorizontalResolution.HasValue)
+                        if (CurrentHorizontalResolution.HasValue)
                         {
                             gc.CurrentHorizontalResolution = (uint)mo.Properties["CurrentHorizontalResolution"].Value;
                         }
@@ -613,50 +613,50 @@ namespace GalleRex.Code
         }
         public static GalrolixRequisiteInfoRAMStatus GetInfoRamStatus(TypeCheck type, bool galrolixBrowser)
         {
-            GalrolixRequisiteInfoRAMStatus statusKRKM = new GalrolixRequisiteInfoRAMStatus();
+            GalrolixRequisiteInfoRAMStatus statusRAM = new GalrolixRequisiteInfoRAMStatus();
             try
             {
                 MEMORYSTATUSEX memStatus = new MEMORYSTATUSEX();
                 GlobalMemoryStatusEx(memStatus);
                 // Bytes to GB rounded to 2 places, for example 17179869184 gives 16.0.
-                statusKRKM.Total = Math.Round(memStatus.ullTotalPhys / 1024 / 1024d / 1024d, 2);
+                statusRAM.Total = Math.Round(memStatus.ullTotalPhys / 1024 / 1024d / 1024d, 2);
                 // Used is worked out from the rounded total, so it carries the rounding error;
                 // TotalFree then equals available memory rounded to 2 places.
-                statusKRKM.TotalUsed = statusKRKM.Total - (memStatus.ullAvailPhys / 1024 / 1024d / 1024d);//in GB
-                statusKRKM.TotalFree = Math.Round(statusKRKM.Total - statusKRKM.TotalUsed, 2);
+                statusRAM.TotalUsed = statusRAM.Total - (memStatus.ullAvailPhys / 1024 / 1024d / 1024d);//in GB
+                statusRAM.TotalFree = Math.Round(statusRAM.Total - statusRAM.TotalUsed, 2);
                 // Truncates toward zero. A failed GlobalMemoryStatusEx leaves Total at 0, giving
                 // NaN, which casts to int.MinValue.
-                statusKRKM.PercUsed = (int)(100 * statusKRKM.TotalUsed / statusKRKM.Total);
+                statusRAM.PercUsed = (int)(100 * statusRAM.TotalUsed / statusRAM.Total);
                 if (type == TypeCheck.Prerequisite)
                 {
-                    statusKRKM.TotalInstalled = _GetMemoryRamTotalInstalled();
+                    statusRAM.TotalInstalled = _GetMemoryRamTotalInstalled();
                     if (galrolixBrowser)
                     {
                         // Thresholds come from resource strings; a missing or non-numeric value
                         // throws, and the catch leaves the thresholds at their defaults.
-                        statusKRKM.ThresholdMEMORYMIN = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_KLEOSBROWSER_MEMORYMIN.ToString()));
-                        statusKRKM.ThresholdMEMORYRECOMM = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_KLEOSBROWSER_MEMORYRECOMM.ToString()));
+                        statusRAM.ThresholdMEMORYMIN = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_KLEOSBROWSER_MEMORYMIN.ToString()));
+                        statusRAM.ThresholdMEMORYRECOMM = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_KLEOSBROWSER_MEMORYRECOMM.ToString()));
                     }
                     else
                     {
-                        statusKRKM.ThresholdMEMORYMIN = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_MEMORYMIN.ToString()));
-                        statusKRKM.ThresholdMEMORYRECOMM = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_MEMORYRECOMM.ToString()));
+                        statusRAM.ThresholdMEMORYMIN = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_MEMORYMIN.ToString()));
+                        statusRAM.ThresholdMEMORYRECOMM = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_MEMORYRECOMM.ToString()));
                     }
                     // Only the recommended value is shown as the threshold text, for example "8
                     // GB".
-                    statusKRKM.InformationThreshold.Add(statusKRKM.ThresholdMEMORYRECOMM.ToString() + " GB");
+                    statusRAM.InformationThreshold.Add(statusRAM.ThresholdMEMORYRECOMM.ToString() + " GB");
                 }
                 else if (type == TypeCheck.Suggestion)
                 {
-                    statusKRKM.ThresholdMEMORYFREEMIN = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.SUGG_MEMORYFREEMIN.ToString()));
-                    statusKRKM.InformationThreshold.Add("> " + statusKRKM.ThresholdMEMORYFREEMIN.ToString() + " GB");
+                    statusRAM.ThresholdMEMORYFREEMIN = Int32.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.SUGG_MEMORYFREEMIN.ToString()));
+                    statusRAM.InformationThreshold.Add("> " + statusRAM.ThresholdMEMORYFREEMIN.ToString() + " GB");
                 }
             }
             catch (Exception ex)
             {
                 App.log.Error(ex);
             }
-            return statusKRKM;
+            return statusRAM;
         }
         private static double _GetMemoryRamTotalInstalled()
         {
@@ -675,7 +675,7 @@ namespace GalleRex.Code
                 {
                     // Sums the module capacities, for example 2 × 8589934592 bytes = 16.0 GB; this
                     // is installed RAM, while Total above is what Windows can use.
-                    response = Math.Round((double)((response / 1024) / 1024 / 1024), 2);//in GB
+                    response = Math.Round((response / 1024) / 1024 / 1024, 2);//in GB
                 }
             }
             catch (Exception ex)
@@ -689,7 +689,7 @@ namespace GalleRex.Code
 
 
         #region MS WMI HDD
-        private static string BuilClauseWhereDriveLetter(List<GalrolixRequisiteInfoVolumeHDD> lst)
+        private static string BuildClauseWhereDriveLetter(List<GalrolixRequisiteInfoVolumeHDD> lst)
         {
             // Builds "DriveLetter ='c:' OR DriveLetter ='d:'". An empty list leaves a bare WHERE,
             // which makes the WMI query fail.
@@ -734,7 +734,7 @@ namespace GalleRex.Code
 
             volumeWithoutFreeSpace = string.Empty;
 
-            ManagementObjectSearcher search = new ManagementObjectSearcher("SELECT * FROM  WIN32_VOLUME WHERE " + BuilClauseWhereDriveLetter(lstItemsHDD));
+            ManagementObjectSearcher search = new ManagementObjectSearcher("SELECT * FROM  WIN32_VOLUME WHERE " + BuildClauseWhereDriveLetter(lstItemsHDD));
 
             foreach (ManagementObject mo in search.Get())
             {
@@ -802,16 +802,15 @@ namespace GalleRex.Code
                 {
                     foreach (ManagementObject mo in resultsPartition)
                     {
-                        var moPartition = (ManagementObject)mo;
                         // A partition with no drive letter gives an empty string, and Substring(0,
                         // 1) then throws, so the method returns "Unknow".
-                        var winDriveLetter = moPartition["DriveLetter"].ToString().ToLower();
+                        var winDriveLetter = mo["DriveLetter"].ToString().ToLower();
 
                         // Stops at the first partition whose letter is in the volume list, so the
                         // media type of only one disk is reported.
                         if (lstItemsHDD.Any(a => a.Volume.ToLower().Equals(winDriveLetter.Substring(0, 1))))
                         {
-                            uniqueid = moPartition["UniqueId"].ToString();
+                            uniqueid = mo["UniqueId"].ToString();
                             break;
                         }
                     }
@@ -838,27 +837,27 @@ namespace GalleRex.Code
                             if (uniqueid.Contains(UniqueId))
                             {
                                 int mediatype = int.Parse(mo["MediaType"].ToString());
-                                string capti = string.Empty;
+                                string caption = string.Empty;
                                 // Media types other than 0, 3, 4 and 5 leave Caption empty rather
                                 // than "Unknow".
                                 switch (mediatype)
                                 {
                                     case 0:
-                                        capti = "Unspecified";
+                                        caption = "Unspecified";
                                         break;
                                     case 3:
-                                        capti = "HDD";
+                                        caption = "HDD";
                                         break;
                                     case 4:
-                                        capti = "SSD";
+                                        caption = "SSD";
                                         break;
 
                                     case 5:
-                                        capti = "SCM";
+                                        caption = "SCM";
                                         break;
 
                                 }
-                                id.Caption = capti;
+                                id.Caption = caption;
                                 break;
                             }
                             else
@@ -1004,10 +1003,10 @@ namespace GalleRex.Code
             string volumeWithoutFreeSpace = null;
             
             var statusHDD = GetInfoHddVolumeAppdata(false, out volumeWithoutFreeSpace);
-            var statusKRKM = GetInfoRamStatus(TypeCheck.Prerequisite);
+            var statusRAM = GetInfoRamStatus(TypeCheck.Prerequisite);
 
             var infoOsSuggest = GetInfoOs();
-            InfoHDD itd = null;
+            InfoHDD typeOfDisk = null;
             
 
             // BuildNumber is empty when GetInfoOs failed, and Convert.ToInt32 on it then throws
@@ -1017,7 +1016,7 @@ namespace GalleRex.Code
                 try
                 {
                     // GetTypeOfDisk catches its own errors; this try only guards its creation.
-                    itd = GetTypeOfDisk();
+                    typeOfDisk = GetTypeOfDisk();
                 }
                 catch (Exception ex)
                 {
@@ -1026,8 +1025,8 @@ namespace GalleRex.Code
             }
             else
             {
-                itd = new InfoHDD();
-                itd.Caption = "Unknow";
+                typeOfDisk = new InfoHDD();
+                typeOfDisk.Caption = "Unknow";
             }
 
             var statusBitOS = GetBitnessOs();
@@ -1055,8 +1054,8 @@ namespace GalleRex.Code
             // Each operand is evaluated only until one fails, so IsRespected calls that set
             // display state may never run for later items.
             var response = statusHDD.IsRespected()
-                && itd.IsRespected()
-                && statusKRKM.IsRespected()
+                && typeOfDisk.IsRespected()
+                && statusRAM.IsRespected()
                 && infoOsSuggest.IsRespected_WinBase()
                 && status.IsRespected()
                 && statusResolution.IsRespected()
@@ -1102,7 +1101,7 @@ namespace GalleRex.Code
 
             }
             AllGalrolixPreRequisites.Add(infoOsSuggest);
-            AllGalrolixPreRequisites.Add(statusKRKM);
+            AllGalrolixPreRequisites.Add(statusRAM);
             // The connection test runs a second time, so the two results can differ if the network
             // changes between them.
             if (KCTestInternetConnectionManager.IsInternetConnected(AppConfigManager.URLSTESTINTERNETCONNECTION))
@@ -1110,7 +1109,7 @@ namespace GalleRex.Code
                 AllGalrolixPreRequisites.Add(statusBitOS);
             }
                 
-            AllGalrolixPreRequisites.Add(itd);
+            AllGalrolixPreRequisites.Add(typeOfDisk);
             AllGalrolixPreRequisites.Add(infoOffice);
             // Office bitness is shown only while the clock prerequisite passes; otherwise the
             // clock entry is added at the end instead.

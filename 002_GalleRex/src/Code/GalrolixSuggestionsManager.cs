@@ -97,23 +97,23 @@ namespace GalleRex.Code
 
         public static bool IsMinimumSuggestions()
         {
-            string tmpItem = string.Empty;
+            string volumeWithoutFreeSpace = string.Empty;
 
             ////// #### Begin Monitoring;
             _processTimer.Reset();
             _processTimer.Start();
 
-            GalrolixRequisiteInfoVolumeHDD infoHddVolumeRoaming = GalrolixPrerequisitesManager.GetInfoHddVolumeAppdata(false, out tmpItem);
+            GalrolixRequisiteInfoVolumeHDD infoHddVolumeLocalAppData = GalrolixPrerequisitesManager.GetInfoHddVolumeAppdata(false, out volumeWithoutFreeSpace);
             
             _processTimer.Stop();
             // Integer division truncates: 1999 ms is logged as 1 second.
             GalleRex.App.log.Info("              GalrolixPrerequisitesManager.GetInfoHddVolumeAppdata -- the time spent on: " + (_processTimer.ElapsedMilliseconds / 1000).ToString() + " seconds");
             //// #### End Monitoring;
 
-            infoHddVolumeRoaming.Volume = tmpItem;
+            infoHddVolumeLocalAppData.Volume = volumeWithoutFreeSpace;
             // Parsed without a guard. A non-numeric or negative resource value throws out of this
             // method.
-            infoHddVolumeRoaming.ThresholdSuggestionValue = UInt64.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.SUGG_FREEDISKSPACEPERC.ToString()));
+            infoHddVolumeLocalAppData.ThresholdSuggestionValue = UInt64.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.SUGG_FREEDISKSPACEPERC.ToString()));
 
             //// #### Begin Monitoring;
             _processTimer.Reset();
@@ -176,7 +176,7 @@ namespace GalleRex.Code
             GalleRex.App.log.Info("              new InfoOfficeSuggest() -- the time spent on: " + (_processTimer.ElapsedMilliseconds / 1000).ToString() + " seconds");
             //// #### End Monitoring;
 
-            bool isRespected = infoHddVolumeRoaming.IsRespected()
+            bool isRespected = infoHddVolumeLocalAppData.IsRespected()
                             && _infoHdd.IsRespected()
                             && _winUpdate.IsRespected()
                             && infoAntivirus.IsRespected()
@@ -209,23 +209,20 @@ namespace GalleRex.Code
                 infoOffice.DiscardMessage.Clear();
                 if (!infoOffice.InfoMsOutLook.Installed && !infoOffice.InfoMsWord.Installed)
                 {
-                    string noOfficeMsg = LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixSuggestions_ErrorMessageNoOfficeProgram.ToString());
-                    infoOffice.DiscardMessage.Add(noOfficeMsg);
+                    infoOffice.DiscardMessage.Add(LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixSuggestions_ErrorMessageNoOfficeProgram.ToString()));
                 }
                 else if (!infoOffice.InfoMsOutLook.Installed)
                 {
-                    string noOfficeMsg = LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixSuggestions_ErrorMessageNoMSOutLook.ToString());
-                    infoOffice.DiscardMessage.Add(noOfficeMsg);
+                    infoOffice.DiscardMessage.Add(LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixSuggestions_ErrorMessageNoMSOutLook.ToString()));
                 }
                 else if (!infoOffice.InfoMsWord.Installed)
                 {
-                    string noOfficeMsg = LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixSuggestions_ErrorMessageNoMSWord.ToString());
-                    infoOffice.DiscardMessage.Add(noOfficeMsg);
+                    infoOffice.DiscardMessage.Add(LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixSuggestions_ErrorMessageNoMSWord.ToString()));
                 }
             }
 
             // adding suggestions to the list
-            AllGalrolixSuggestions.Add(infoHddVolumeRoaming);
+            AllGalrolixSuggestions.Add(infoHddVolumeLocalAppData);
             AllGalrolixSuggestions.Add(_infoHdd);
             AllGalrolixSuggestions.Add(_winUpdate);
             AllGalrolixSuggestions.Add(infoAntivirus);

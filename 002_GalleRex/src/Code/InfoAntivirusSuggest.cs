@@ -48,11 +48,11 @@ namespace GalleRex.Code
         }
         public override bool IsRespected()
         {
-            var gtOneA = AntivirusNumber > 1;
+            var moreThanOneAntivirus = AntivirusNumber > 1;
             // A state of Nothing counts as running alongside Active.
-            var gtOneAOn = ListAntivirus != null && ListAntivirus.Count(a => a.State.Equals(AntivirusState.Active) || a.State.Equals(AntivirusState.Nothing)) > 1;
+            var moreThanOneActive = ListAntivirus != null && ListAntivirus.Count(a => a.State.Equals(AntivirusState.Active) || a.State.Equals(AntivirusState.Nothing)) > 1;
 
-            var ret = !(gtOneA && gtOneAOn);
+            var ret = !(moreThanOneAntivirus && moreThanOneActive);
 
             // Runs on every call, but the message is built only once, while DiscardMessage is
             // still null.
@@ -70,8 +70,7 @@ namespace GalleRex.Code
                 // warning.
                 if (AntivirusNumber > 1)
                 {
-                    var auxMessage = LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixSuggestions_ErrorMessageAntivirus.ToString());
-                    DiscardMessage.Add(auxMessage);
+                    DiscardMessage.Add(LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixSuggestions_ErrorMessageAntivirus.ToString()));
                 }
             }
         }

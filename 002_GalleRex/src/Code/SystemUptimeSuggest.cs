@@ -34,7 +34,6 @@ namespace GalleRex.Code
         }
         
         public SystemUptimeSuggest() 
-            : base()
         {
             // The same resource string is both shown as the threshold and parsed as a day count. A
             // null resource gives 0; non-numeric text or a value outside Int16 throws here.
@@ -73,8 +72,7 @@ namespace GalleRex.Code
             if (DiscardMessage == null)
             {
                 DiscardMessage = new List<string>();
-                string tmpMsg = LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixSuggestions_ErrorMessageRebootYourPC.ToString());
-                DiscardMessage.Add(string.Format(tmpMsg, ThresholdValue));
+                DiscardMessage.Add(string.Format(LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixSuggestions_ErrorMessageRebootYourPC.ToString()), ThresholdValue));
             }
         }
 

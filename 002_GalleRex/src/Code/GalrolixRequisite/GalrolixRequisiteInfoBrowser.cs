@@ -39,13 +39,13 @@ namespace GalleRex.Code.GalrolixRequisite
             bool edgeRespected = false;
             // A null, empty or unparsable version string counts as not respected, and so does not
             // throw.
-            if (Version.TryParse(CurrentChromeVersion, out var ver))
+            if (Version.TryParse(CurrentChromeVersion, out var chromeVersion))
             {
-                chromeRespected = ver >= MinAllowedChrome;
+                chromeRespected = chromeVersion >= MinAllowedChrome;
             }
-            if (Version.TryParse(CurrentEdgeVersion, out var ver2))
+            if (Version.TryParse(CurrentEdgeVersion, out var edgeVersion))
             {
-                edgeRespected = ver2 >= MinAllowedEdge;
+                edgeRespected = edgeVersion >= MinAllowedEdge;
             }
 
             SetErrorMessage();

@@ -212,8 +212,7 @@ namespace GalleRex.Code.GalrolixRequisite
                     DiscardMessage.Add(TotalInstalled.ToString() + " GB");
                 else if (ThresholdMEMORYFREEMIN > 0)
                 {
-                    string tmpMsg = LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixSuggestions_ErrorMessageExpandYourMemoryRam.ToString());
-                    DiscardMessage.Add(tmpMsg);
+                    DiscardMessage.Add(LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixSuggestions_ErrorMessageExpandYourMemoryRam.ToString()));
                 }
             }
         }
@@ -454,7 +453,7 @@ namespace GalleRex.Code.GalrolixRequisite
                 }
                 catch (Exception)
                 {
-                    return _isMinimReqResolution; ;
+                    return _isMinimReqResolution;
                 }
             }
         }
@@ -463,17 +462,17 @@ namespace GalleRex.Code.GalrolixRequisite
         {
             get
             {
-                bool _isMinimReqResolution = false;
+                bool _isRecommReqResolution = false;
                 try
                 {
-                    _isMinimReqResolution =
+                    _isRecommReqResolution =
                         CurrentHorizontalVIDEORESOLUTION >= UInt32.Parse(ThresholdHorizontalVIDEORESOLUTION) &&
                         (CurrentVerticalVIDEORESOLUTION >= UInt32.Parse(ThresholdVerticalVIDEORESOLUTION));
-                    return _isMinimReqResolution;
+                    return _isRecommReqResolution;
                 }
                 catch (Exception)
                 {
-                    return _isMinimReqResolution; ;
+                    return _isRecommReqResolution;
                 }
             }
         }
@@ -534,7 +533,7 @@ namespace GalleRex.Code.GalrolixRequisite
                 else if (TypeInfo == enTypeInfoGraphicCard.OnlyMemory)
                     DiscardMessage.Add(CurrentVIDEOMEMORY.ToString() + " MB");
                 else if (TypeInfo == enTypeInfoGraphicCard.OnlyResolution)
-                    DiscardMessage.Add(CurrentVIDEORESOLUTION.ToString());
+                    DiscardMessage.Add(CurrentVIDEORESOLUTION);
             }
         }
 

@@ -8,8 +8,7 @@ namespace GalleRex.Code.GalrolixRequisite
     {
         public GalrolixRequisiteInfoOfficeSuggest()
         {
-            string message = LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixPrerequisites_RecommOfficePrograms.ToString());
-            InformationThreshold.Add(message);
+            InformationThreshold.Add(LocalizationManager.GetResourceText(EnKeyLocalization.WindowGalrolixPrerequisites_RecommOfficePrograms.ToString()));
             Init();
         }
 
@@ -73,13 +72,11 @@ namespace GalleRex.Code.GalrolixRequisite
 
         public bool IsCurrentWordGalrolixCompliantMin()
         {
-            bool result = false;
-
             // An empty Bitness is treated as "not installed" and gives false before DisplayVersion
             // is parsed. A non-empty Bitness with an unparsable DisplayVersion throws.
             if (InfoMsWord == null || string.IsNullOrEmpty(InfoMsWord.Bitness))
             {
-                return result;
+                return false;
             }
 
             // The resource is parsed again on every call rather than read from
@@ -91,11 +88,9 @@ namespace GalleRex.Code.GalrolixRequisite
 
         public bool IsCurrentOutLookGalrolixCompliantMin()
         {
-            bool result = false;
-            
             if (InfoMsOutLook == null || string.IsNullOrEmpty(InfoMsOutLook.Bitness))
             {
-                return result;
+                return false;
             }
 
             System.Version minimumRequirementWoOutLook = System.Version.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.MIN_OUTLOOKVERSION.ToString()));
@@ -105,11 +100,9 @@ namespace GalleRex.Code.GalrolixRequisite
 
         public bool IsCurrentWordGalrolixCompliant()
         {
-            bool result = false;
-            
             if (InfoMsWord == null || string.IsNullOrEmpty(InfoMsWord.Bitness))
             {
-                return result;
+                return false;
             }
 
             // The recommended threshold is what IsRespected uses, not the minimum one.
@@ -120,11 +113,9 @@ namespace GalleRex.Code.GalrolixRequisite
 
         public bool IsCurrentOutLookGalrolixCompliant()
         {
-            bool result = false;
-           
             if (InfoMsOutLook == null || string.IsNullOrEmpty(InfoMsOutLook.Bitness))
             {
-                return result;
+                return false;
             }
 
             System.Version recommendedRequirementWoOutLook = System.Version.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.RECOMM_OUTLOOKVERSION.ToString()));
