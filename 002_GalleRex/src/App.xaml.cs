@@ -182,7 +182,7 @@ namespace GalleRex
             SetBootVariables(argument, ref _startUp, ref _logStarting, tooltitle);
 
             // Kill the Advanced Installer Process if it's running in background
-            KillInstallerProccess();
+            KillInstallerProcess();
             // update
             if (_IsReadyForUpdateVersion() && KCWebAPIManager.ExistOnLineResource(AppConfigManager.URLDOWNLOADUPDATE))
             {
@@ -313,20 +313,15 @@ namespace GalleRex
 
         }
 
-        private void KillInstallerProccess()
+        private void KillInstallerProcess()
         {
             // The installer argument may appear anywhere on the command line; only the first match
             // is used.
-            var installerProcessId = Environment.GetCommandLineArgs().Where((string arg) =>
-            {
-
-                return arg.ToLower().StartsWith("/installerprocess");
-
-            }).Select((string arg) =>
+            var installerProcessId = Environment.GetCommandLineArgs().Where(arg => arg.ToLower().StartsWith("/installerprocess")).Select(arg =>
             {
                 // Takes the text after the first '=', e.g. "/installerprocess=4512" gives "4512".
                 return arg.Split('=')[1];
-            }).FirstOrDefault<string>();
+            }).FirstOrDefault();
 
             if (!string.IsNullOrEmpty(installerProcessId))
             {

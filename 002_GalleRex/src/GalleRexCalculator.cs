@@ -45,14 +45,14 @@ namespace GalleRex
         {
             // Both limits are read from resource strings; Convert.ToInt32 throws if either value
             // is not a valid integer, and returns zero if the resource is missing.
-            int incorrectattempnumber = Convert.ToInt32(Properties.Resources.ResourceManager.GetString(EnKeyResource.INCORRECTATTEMPTNUMBERMINUTES.ToString()));
-            int maxincorrectattempnumber = Convert.ToInt32(Properties.Resources.ResourceManager.GetString(EnKeyResource.MAXNUMBERINCORRECTATTEMPT.ToString()));
+            int incorrectAttemptNumberMinutes = Convert.ToInt32(Properties.Resources.ResourceManager.GetString(EnKeyResource.INCORRECTATTEMPTNUMBERMINUTES.ToString()));
+            int maxIncorrectAttemptNumber = Convert.ToInt32(Properties.Resources.ResourceManager.GetString(EnKeyResource.MAXNUMBERINCORRECTATTEMPT.ToString()));
             string urlwebapi = AppConfigManager.URLGETKEYWEBAPI;
             string urlmart = AppConfigManager.URLGETKEI;
             string hostname = ClientMachineInfo.GetMachineName();
             // The lookup itself is delegated to the cache manager, which receives the retry
             // limits, both service URLs, this machine's host name and the encryption setting.
-            return ConfigurationCacheManager.GetKeiValuebyUserNameOfficeToday(countryCode, officeName, userName, machineId, incorrectattempnumber, maxincorrectattempnumber, urlwebapi, urlmart, hostname, AppConfigManager.FORDEV_NOENCRYPT);
+            return ConfigurationCacheManager.GetKeiValuebyUserNameOfficeToday(countryCode, officeName, userName, machineId, incorrectAttemptNumberMinutes, maxIncorrectAttemptNumber, urlwebapi, urlmart, hostname, AppConfigManager.FORDEV_NOENCRYPT);
         }
     }
 }

@@ -14,7 +14,7 @@ using System.Windows.Input;
 namespace GalleRex
 {
     /// <summary>
-    /// Interaction logic for Suggestions.xaml
+    /// Interaction logic for GalleRexImprovements.xaml
     /// </summary>
     public partial class Suggestions : Window
     {
@@ -180,13 +180,13 @@ namespace GalleRex
         /// </summary>
         private bool _RunPDFCreatorSetup()
         {
-            bool error = false;
+            bool started = false;
             if (System.IO.File.Exists(_FileNamePDFCreator))
             {
                 try
                 {
                     System.Diagnostics.Process.Start(_FileNamePDFCreator);
-                    error = true;
+                    started = true;
                 }
                 catch (Exception ex)
                 {
@@ -198,7 +198,7 @@ namespace GalleRex
                 App.log.Error("File not Found = " + _FileNamePDFCreator);
             }
 
-            return error;
+            return started;
         }
 
         /// <summary>

@@ -57,16 +57,16 @@ namespace GalleRex
                 rd.MinHeight = rowMinHeight;
                 GrdBodyPrerequisites.RowDefinitions.Add(rd);
 
-                TextBlock tbPrerequieName = new TextBlock()
+                TextBlock tbPrerequisiteName = new TextBlock()
                 {
                     Text = preRequisite.Name,
                     FontSize = 16,
                     HorizontalAlignment = HorizontalAlignment.Left,
                     VerticalAlignment = VerticalAlignment.Center
                 };
-                Grid.SetRow(tbPrerequieName, i);
-                Grid.SetColumn(tbPrerequieName, 0);
-                GrdBodyPrerequisites.Children.Add(tbPrerequieName);
+                Grid.SetRow(tbPrerequisiteName, i);
+                Grid.SetColumn(tbPrerequisiteName, 0);
+                GrdBodyPrerequisites.Children.Add(tbPrerequisiteName);
 
                 TextBlock tbRequisValue = new TextBlock()
                 {

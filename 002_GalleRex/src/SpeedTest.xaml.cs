@@ -279,8 +279,7 @@ namespace GalleRex
                     string urlConfig = ConfigurationManager.AppSettings["speedtestConfigUrl"];
                     string urlServer = ConfigurationManager.AppSettings["speedtestServerUrl"];
                     int cachedTime = int.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.NUMBERMINUTESCACHESPEEDTEST.ToString()));
-                    bool isMinSpeedTest = KcSpeedTestManager.IsMinimumSpeedTest(defaultCountry, minDown, minUp, urlConfig, urlServer, cachedTime, AppConfigManager.FORDEV_NOENCRYPT);
-                    bSpeedTest[0] = isMinSpeedTest;
+                    bSpeedTest[0] = KcSpeedTestManager.IsMinimumSpeedTest(defaultCountry, minDown, minUp, urlConfig, urlServer, cachedTime, AppConfigManager.FORDEV_NOENCRYPT);
                 }
 
                 _bgWorkerSpeedTest.ReportProgress(1);
@@ -301,8 +300,7 @@ namespace GalleRex
                         string machineName = ClientMachineInfo.GetMachineName();
                         string machineId = ClientMachineInfo.GetMachineId();
                         string forceNoEncryptKey = AppConfigManager.FORDEV_NOENCRYPT;
-                        bool isMinSpeedTest = KcGalrolixSpeedTestManager.IsMinimumSpeedTest(urlGetKeyWebAPI, urlServerDownload, urlServerUpload, fileSizeDownload, fileSizeUpload, iTimeout, minDown, minUp, cachedTime, machineName, machineId, forceNoEncryptKey);
-                        bSpeedTest[1] = isMinSpeedTest;
+                        bSpeedTest[1] = KcGalrolixSpeedTestManager.IsMinimumSpeedTest(urlGetKeyWebAPI, urlServerDownload, urlServerUpload, fileSizeDownload, fileSizeUpload, iTimeout, minDown, minUp, cachedTime, machineName, machineId, forceNoEncryptKey);
                     }
                 }
                 else

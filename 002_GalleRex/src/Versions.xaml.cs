@@ -28,7 +28,7 @@ namespace GalleRex
                 TextBlock tbArgument = new TextBlock
                 {
                     Text =
-                        rowCounter + " - " + kv.ProductName + " " + kv.Country + " " + kv.Version?.ToString(),
+                        rowCounter + " - " + kv.ProductName + " " + kv.Country + " " + kv.Version,
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Left,
                     FontSize = 18,
                     MaxWidth = 800,

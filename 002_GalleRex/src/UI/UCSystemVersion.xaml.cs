@@ -16,7 +16,7 @@ namespace GalleRex.UI
         {
             InitializeComponent();
 
-            // prevents this section from execting in visual studios designer
+            // prevents this section from executing in the Visual Studio designer
             if (!DesignerProperties.GetIsInDesignMode(this))
             {
                 Loaded += UCSystemVersion_Loaded;

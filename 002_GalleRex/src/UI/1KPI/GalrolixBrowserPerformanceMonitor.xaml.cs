@@ -288,9 +288,8 @@ namespace GalleRex.UI._1KPI
         }
 
         /// <summary>
-        /// Returns null when neither cache is fresh. When both are fresh, the service cache is
-        /// checked second and its result overwrites the internet result, so only the service
-        /// outcome counts.
+        /// Returns null when neither cache is fresh. When both are fresh, a failed service result
+        /// gives false, and a passed one keeps a failed internet result.
         /// </summary>
         private bool? _GetInfoResultCacheSpeedTest()
         {
@@ -299,9 +298,7 @@ namespace GalleRex.UI._1KPI
             InfoResultSpeedTestInternet info = new InfoResultSpeedTestInternet();
             // Throws if the resource is missing or not an integer.
             int numMinutesCache = int.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.NUMBERMINUTESCACHESPEEDTEST.ToString()));
-            bool bObsolete = KcSpeedTestManager.CacheNotObsoleteInfoSpeedTest(info, numMinutesCache, AppConfigManager.FORDEV_NOENCRYPT);
-
-            if (bObsolete)
+            if (KcSpeedTestManager.CacheNotObsoleteInfoSpeedTest(info, numMinutesCache, AppConfigManager.FORDEV_NOENCRYPT))
             {
                 // The thresholds are set after the cache is loaded and before the IsSpeed checks
                 // that read them.
@@ -320,9 +317,7 @@ namespace GalleRex.UI._1KPI
 
             InfoResultSpeedTest infoKL = new InfoResultSpeedTest("");
             int numMinutesCacheKl = int.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.NUMBERMINUTESCACHESPEEDTEST.ToString()));
-            bool bObsoleteKl = KcGalrolixSpeedTestManager.CacheNotObsoleteInfoSpeedTestGalrolix(infoKL, numMinutesCacheKl, AppConfigManager.FORDEV_NOENCRYPT);
-
-            if (bObsoleteKl)
+            if (KcGalrolixSpeedTestManager.CacheNotObsoleteInfoSpeedTestGalrolix(infoKL, numMinutesCacheKl, AppConfigManager.FORDEV_NOENCRYPT))
             {
                 infoKL.MIN_DOWNLOAD = int.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_KLEOSMINDOWNLOAD.ToString()));
                 infoKL.MIN_UPLOAD = int.Parse(Properties.Resources.ResourceManager.GetString(EnKeyResource.PRE_KLEOSMINUPLOAD.ToString()));

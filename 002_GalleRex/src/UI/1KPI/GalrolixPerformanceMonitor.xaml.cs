@@ -152,8 +152,7 @@ namespace GalleRex
                 result[1] = UiServices.VisibleLogonKei();
                 if (ClientInfo.CurrentInfoGalrolix == null)
                 {
-                    var infoGalrolix = ClientMachineGalrolixInfo.GetInfoGalrolixFromClientConfigXML();
-                    result[2] = infoGalrolix;
+                    result[2] = ClientMachineGalrolixInfo.GetInfoGalrolixFromClientConfigXML();
                 }
                 e.Result = result;
             }
@@ -606,17 +605,17 @@ namespace GalleRex
         }
         private void _showDetailsVersions()
         {
-            var win2 = new Versions();
-            win2.Owner = this;
-            win2.ShowDialog();
+            var versionsWindow = new Versions();
+            versionsWindow.Owner = this;
+            versionsWindow.ShowDialog();
 
         }
 
         private void _showDetailsSuggestions()
         {
-            var win2 = new Suggestions();
-            win2.Owner = this;
-            win2.ShowDialog();
+            var suggestionsWindow = new Suggestions();
+            suggestionsWindow.Owner = this;
+            suggestionsWindow.ShowDialog();
         }
 
         private void BtnPrereqDetail_OnClick(object sender, RoutedEventArgs e)
@@ -626,9 +625,9 @@ namespace GalleRex
 
         private void _showDetailsPrerequisites()
         {
-            var win2 = new Prerequisites();
-            win2.Owner = this;
-            win2.ShowDialog();
+            var prerequisitesWindow = new Prerequisites();
+            prerequisitesWindow.Owner = this;
+            prerequisitesWindow.ShowDialog();
         }
 
         private void progressItemsControl1_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -733,9 +732,9 @@ namespace GalleRex
         }
         private void _showDetailsSpeedTest()
         {
-            var win2 = new SpeedTest();
-            win2.Owner = this;
-            win2.ShowDialog();
+            var speedTestWindow = new SpeedTest();
+            speedTestWindow.Owner = this;
+            speedTestWindow.ShowDialog();
             // Runs after the speed dialog closes so the row shows the newest cached result; the
             // connection is not tested again.
             _SetRowSpeedTest(false);

@@ -264,7 +264,7 @@ namespace GalleRex
                     using var registryKeyUpgrade = registryKey.OpenSubKey(subKeyName);
                     if (registryKeyUpgrade != null)
                     {
-                        if (System.Text.RegularExpressions.Regex.Matches(subKeyName.ToString(),
+                        if (System.Text.RegularExpressions.Regex.Matches(subKeyName,
                             string.Format("^{0}_{{[0-9A-F]{{8}}-[0-9A-F]{{4}}-[0-9A-F]{{4}}-[0-9A-F]{{4}}-[0-9A-F]{{12}}}}$",
                             productname),
                             System.Text.RegularExpressions.RegexOptions.IgnoreCase).Count == 1)
