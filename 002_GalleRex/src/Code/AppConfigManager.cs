@@ -26,16 +26,16 @@ namespace GalleRex.Code
 
         /// <summary>
         /// Placeholders are replaced in order: {URLROOT} first, then {WEBAPI_APPLICATIONNAME}. A
-        /// missing setting gives null p, and Replace then throws.
+        /// missing setting gives null url, and Replace then throws.
         /// </summary>
-        private static string _getURLWebAPI(string p)
+        private static string _getURLWebAPI(string url)
         {
-            return _getURLROOT(p).Replace("{WEBAPI_APPLICATIONNAME}", ConfigurationManager.AppSettings[EnKeyConfig.WEBAPI_APPLICATIONNAME.ToString()]);
+            return _getURLROOT(url).Replace("{WEBAPI_APPLICATIONNAME}", ConfigurationManager.AppSettings[EnKeyConfig.WEBAPI_APPLICATIONNAME.ToString()]);
         }
 
-        private static string _getURLROOT(string p)
+        private static string _getURLROOT(string url)
         {
-            return p.Replace("{URLROOT}", URLROOT);
+            return url.Replace("{URLROOT}", URLROOT);
         }
 
         public static string URL_DOWNLOAD_QUICKSUPPORT_BLOB => ConfigurationManager.AppSettings[EnKeyConfig.URL_DOWNLOAD_QUICKSUPPORT_BLOB.ToString()];
@@ -69,7 +69,6 @@ namespace GalleRex.Code
                 // Declare a regular expression to check which type of URL
                 // (http:, https:...)
                 Regex objRegex = new Regex("^https?://([^/]+)/$");
-                string URLROOT = AppConfigManager.URLROOT;
 
                 // Next, check whether the suplied URL matches the format
                 // you need. If so, this will return the host name.

@@ -30,14 +30,14 @@ namespace GalleRex.Resources.Utils
             if (localizationXml == null)
                 throw new ArgumentNullException("localizationXml");
 
-            var reader = new XmlSerializer(typeof(GalleRex.Resources.Utils.Localization));
+            var serializer = new XmlSerializer(typeof(GalleRex.Resources.Utils.Localization));
 
             using (var file = assembly.GetManifestResourceStream(localizationXml))
             using (var textReader = new StreamReader(file))
             {
                 try
                 {
-                    Localization = (GalleRex.Resources.Utils.Localization)reader.Deserialize(textReader);
+                    Localization = (GalleRex.Resources.Utils.Localization)serializer.Deserialize(textReader);
                 }
                 catch (Exception exc)
                 {
@@ -81,7 +81,7 @@ namespace GalleRex.Resources.Utils
 
             // Unlike the overload taking a culture, this one turns escape sequences such as \n in
             // the stored text into real characters.
-            return Regex.Unescape((value));
+            return Regex.Unescape(value);
         }
     }
 }
